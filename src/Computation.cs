@@ -1,0 +1,59 @@
+using UnityEngine;
+using DG.Tweening;
+using EduUtils.Common;
+using EduUtils.GameUtil;
+using EduUtils.Events;
+
+using EduUtils.Visual;
+
+/// <summary>
+/// Pushes a ball diagonally downward after a short delay, then keeps a steady speed after each
+/// bounce.
+/// </summary>
+public class Computation : MonoBehaviour {
+    public float speed;
+    private Rigidbody2D rb2d;
+	// Use this for initialization
+	void Start () {
+        rb2d = GetComponent<Rigidbody2D>();
+        Invoke("DoStart", 0.5f);
+    }
+
+
+    public void DoStart()
+    {
+        
+
+        GoBall();
+
+    }
+    void GoBall()
+    {
+        // The int overload of Random.Range gives 0 or 1, a coin flip for left or right.
+        float rand = Random.Range(0, 2);
+        if (rand < 1)
+        {
+            // The push grows with Time.time; starting at 0.5 s with speed 2, it is (20, -15) times
+            // 1, so (20, -15).
+            rb2d.AddForce(new Vector2(20, -15f) * Time.time * speed);
+        }
+        else
+        {
+            rb2d.AddForce(new Vector2(-20, -15f) * Time.time * speed);
+        }
+    }
+    void OnCollisionEnter2D(Collision2D coll)
+    {
+       
+            Vector2 vel;
+
+            vel.x = rb2d.velocity.x;
+            // The other body's vertical velocity bends the bounce; the result is normalized, so
+            // speed stays at speed whatever the contact.
+            vel.y = (rb2d.velocity.y / 2) + (coll.collider.attachedRigidbody.velocity.y / 3);
+            rb2d.velocity = vel.normalized * speed;
+        
+    }
+
+	
+}

@@ -1,0 +1,35 @@
+using UnityEngine;
+using DG.Tweening;
+
+/// <summary>
+/// Drives one note upward, shaking it, and removes it near the top of the screen.
+/// </summary>
+public class NotesDestroyer : MonoBehaviour {
+	private float x;
+
+	void Start () {
+		// Each note gets its own travel time of 5 to 8 seconds, so notes rise at different speeds.
+		x = Random.Range(5f,8f);
+		MoveThisNote();
+	}
+
+	/// <summary>
+	/// Moves the this note.
+	/// </summary>
+	private void MoveThisNote() {
+		transform.DOMoveY(7, x);
+		transform.DOShakeRotation(x,25,2,90f,true);
+	}
+
+	/// <summary>
+	/// Update this instance.
+	/// </summary>
+	void Update () {
+		// The tween target is y = 7, so this threshold is reached before the tween ends and
+		// removes the note.
+		if(transform.position.y >= 6.5f) {
+			Destroy(this.gameObject);
+		}
+	}
+
+}

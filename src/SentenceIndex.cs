@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds an index set in the editor.
+/// </summary>
+public class SentenceIndex : MonoBehaviour {
+  
+    public int index;
+}
