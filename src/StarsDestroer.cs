@@ -6,10 +6,12 @@ using DG.Tweening;
 /// </summary>
 public class StarsDestroer : MonoBehaviour {
 	private float x;
+	private float startX;
 
 	void Start () {
 		// Each star gets its own half-swing time of 0.3 to 0.9 seconds.
 		x = Random.Range(0.3f,0.9f);
+		startX = transform.position.x;
 		DoZigZagAnim();
 	}
 
@@ -25,8 +27,8 @@ public class StarsDestroer : MonoBehaviour {
 	private void DoZigZagAnim() {
 		// Both ends are fixed from the start position, so each swing spans x-0.5 to x+0.5 and the
 		// path does not drift.
-		var positionX = transform.position.x + 0.5f;
-		var positionX2 = transform.position.x - 0.5f;
+		var positionX = startX + 0.5f;
+		var positionX2 = startX - 0.5f;
 		// Each completed swing calls this method again, which keeps the motion going for as long
 		// as the star exists.
 		transform.DOMoveX(positionX, x).SetEase(Ease.Linear).OnComplete(() => {

@@ -422,7 +422,7 @@ namespace UnityEngine
         {
             foreach (Coroutine c in coroutines.ToList())
             {
-                if (c.done || c.phase != phase || Time.frameCount < c.resumeFrame || Time.time < c.resumeTime)
+                if (c.done || c.phase != phase || Time.frameCount < c.resumeFrame || Time.time < c.resumeTime - 1e-5f)
                 {
                     continue;
                 }
