@@ -189,12 +189,12 @@ public class LeavesAndWordsGame : MainGameScript {
                 }
             }
 
+            // Drops the handler of an earlier word: a leaf answers once a click, and only while hidden.
+            LeavesSequence[j].gameObject.GetOrAddComponent<SequenceMouseEvent>().MouseEvent -= LeaveClicked;
             // Every m or n leaf becomes clickable, and the last one seen becomes HiddenLetter; in
             // single-letter levels the words are chosen to contain only one.
             if (HipoLetter.CurrentChild.name.ToString() == N || HipoLetter.CurrentChild.name.ToString() == M) {
 
-                // The handler is added again each time the same leaf is reused across questions,
-                // so LeaveClicked can fire more than once per click.
                 LeavesSequence[j].gameObject.GetOrAddComponent<SequenceMouseEvent>().MouseEvent += LeaveClicked;
                 LeavesSequence[j].setCurrentChildIndex(0);
                 HipoLetter.CurrentChild.transform.DOScale(0, 0);
