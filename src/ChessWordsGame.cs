@@ -101,6 +101,7 @@ public class ChessWordsGame : MainGameScript
     {
         stepIndex = 0;
         RightWordsIndex.Clear();
+        UsedPieces.Clear();
         for (int i = 0; i < LeftWordsSequence.Length; i++)
         {
             // Draws until it gets an even index not used before. usedIndexes is never cleared, so
