@@ -308,12 +308,17 @@ public class BuildWordPairs : MainGameScript
         foreach (Transform child in wordParts[letterClickedIndex][0].transform)
         {
             firstWordLetters.Add(child.gameObject);
+            // A pair asked again starts with its slots and letters hidden.
+            child.gameObject.SetActive(false);
+            child.GetChild(0).gameObject.SetActive(false);
         }
 
         secondWordLetters = new List<GameObject>();
         foreach (Transform child in wordParts[letterClickedIndex][1].transform)
         {
             secondWordLetters.Add(child.gameObject);
+            child.gameObject.SetActive(false);
+            child.GetChild(0).gameObject.SetActive(false);
         }
 
         letterAskedIndex = 0;

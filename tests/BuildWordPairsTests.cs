@@ -16,9 +16,7 @@ namespace Games.Tests
             Scene.Begin(5);
             BuildWordPairs game = Scene.Add<BuildWordPairs>("Game");
             game.lifeHUD = Scene.Lives(3);
-            game.goodFX = Scene.Clip("good");
-            game.clickFX = Scene.Clip("click");
-            game.badFX = Scene.Clip("bad");
+            game.goodFX = game.clickFX = game.badFX = Scene.Clip("fx");
             game.goodEffectPrefab = Scene.Effect<ParticleSystemCleaner>();
             game.relistenBtn = Scene.Clickable("Relisten");
             game.eraser = Scene.Clickable("Eraser");
@@ -74,6 +72,7 @@ namespace Games.Tests
             {
                 Assert.Null(Scene.Result);
                 string[] pair = Pair(game);
+                Assert.False(Letter(game, 0, 0).activeSelf);
                 Spell(game, pair[0]);
                 Assert.True(Host.Click(game.okButtons[0]));
                 Spell(game, pair[1]);

@@ -13,9 +13,7 @@ namespace Games.Tests
             Scene.Begin(6);
             ChessWordsGame game = Scene.Add<ChessWordsGame>("Game");
             game.lifeHud = Scene.Lives(3);
-            game.GoodFX = Scene.Clip("good");
-            game.BadFX = Scene.Clip("bad");
-            game.ClickFX = Scene.Clip("click");
+            game.GoodFX = game.BadFX = game.ClickFX = Scene.Clip("fx");
             game.StarsFX = Scene.Effect<ParticleSystemCleaner>();
             game.orangeCadru = new Sprite();
             game.whiteCadru = new Sprite();
@@ -71,7 +69,7 @@ namespace Games.Tests
         }
 
         [Fact]
-        public void AWrongPickInALaterRoundCostsALifeBouncesBackStaysDisabledUntilAGoodMatchAndTheLastLifeLoses()
+        public void AWrongPickCostsALifeBouncesAndWaitsForAGoodMatchAndTheLastLifeLoses()
         {
             ChessWordsGame game = Build();
             for (int step = 0; step < 4; step++)

@@ -13,9 +13,7 @@ namespace Games.Tests
             Scene.Begin(2);
             LeavesAndWordsGame game = Scene.Add<LeavesAndWordsGame>("Game");
             game.lifeHud = Scene.Lives(3);
-            game.ClickFX = Scene.Clip("click");
-            game.GoodFX = Scene.Clip("good");
-            game.BadFX = Scene.Clip("bad");
+            game.ClickFX = game.GoodFX = game.BadFX = Scene.Clip("fx");
             game.StarsFX = Scene.Effect<ParticleSystemCleaner>();
             game.Buttons = new[] { "n", "m" }.Select((b, i) => Scene.Add<CircleCollider2D>(b, null, i * 2f, -4f).gameObject).ToArray();
             string letters = "abcdeijlmnoprstuvzâîă";

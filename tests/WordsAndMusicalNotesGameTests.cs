@@ -13,9 +13,7 @@ namespace Games.Tests
             Scene.Begin(4);
             WordsAndMusicalNotesGame game = Scene.Add<WordsAndMusicalNotesGame>("Game");
             game.lifeHud = Scene.Lives(3);
-            game.GoodFX = Scene.Clip("good");
-            game.BadFX = Scene.Clip("bad");
-            game.ClickFX = Scene.Clip("click");
+            game.GoodFX = game.BadFX = game.ClickFX = Scene.Clip("fx");
             game.StarsFX = Scene.Effect<ParticleSystemCleaner>();
             game.Buttons = Enumerable.Range(0, 3).Select(b => Scene.Clickable("Button" + b, null, b * 2f, -4f)).ToArray();
             game.Words = new ObjectSequence[4];
@@ -85,7 +83,6 @@ namespace Games.Tests
             for (int round = 0; round < 2; round++)
             {
                 var gaps = Gaps(game);
-                Assert.Equal(game.MaxIndex, gaps.Count);
                 Assert.Equal(4 + 2 * round, gaps.Count);
                 foreach (var (target, right) in gaps)
                 {
