@@ -57,8 +57,7 @@ namespace Games.Tests
             return Host.MakePrefab(level.gameObject).GetComponent<HedgehogFindSylabes>();
         }
 
-        private static HedgehogFindSylabes Level(HedgehogFindSylabesLevelManager game) => (HedgehogFindSylabes)typeof(HedgehogFindSylabesLevelManager)
-            .GetField("currentLevel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
+        private static HedgehogFindSylabes Level(HedgehogFindSylabesLevelManager game) => (HedgehogFindSylabes)game.GetType().GetField("currentLevel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
 
         // Four clicks turn an arrow down on the cell above an apple of (or not of) the syllable asked.
         private static ObjectSequence SteerToApple(HedgehogFindSylabes level, bool right)
