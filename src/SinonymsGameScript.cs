@@ -197,6 +197,7 @@ public class SinonymsGameScript : MainGameScript {
                 } else {
                     secondIndex = (int)Products[indexx].GetComponentInChildren<ObjectSequence>().CurrentChildIndex;
                     secondTargetIndex = indexx;
+                    lastTargetIndex = -1;
 
 
                     // A pair matches when the lower index is even and the two differ by one, e.g.
