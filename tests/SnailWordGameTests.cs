@@ -1,0 +1,98 @@
+using System.Linq;
+using EduUtils.Visual;
+using UnityEngine;
+using Xunit;
+
+namespace Games.Tests
+{
+    public class SnailWordGameTests
+    {
+        private static readonly string[] Simbols = { "a", "b", "c" };
+
+        private static SnailWordGame Build()
+        {
+            Scene.Begin(6);
+            SnailWordGame game = Scene.Add<SnailWordGame>("Game");
+            game.Sentences = new ObjectSequence[2];
+            for (int s = 0; s < 2; s++)
+            {
+                ObjectSequence sentence = game.Sentences[s] = Scene.Add<ObjectSequence>("Sentence" + s, null, 21f, s * -3f);
+                sentence.gameObject.AddComponent<SentenceIndex>().index = s;
+                for (int k = 0; k < 13; k++)
+                {
+                    MaxHiddenLettersIndex line = Scene.Add<MaxHiddenLettersIndex>("Line" + k, sentence.transform);
+                    line.maxIndex = 2;
+                    for (int w = 0; w < 3; w++)
+                    {
+                        GameObject word = Scene.Obj("Word" + w, line.transform, w * 2f);
+                        Scene.Seq("Look", word.transform, 0, "snail", "shell");
+                        if (w > 0)
+                        {
+                            word.AddComponent<BoxCollider2D>();
+                            word.AddComponent<SnailIndex>().simbol = Simbols[(k + w) % 3];
+                        }
+                    }
+                }
+            }
+            game.Buttons = new GameObject[3];
+            for (int i = 0; i < 3; i++)
+            {
+                game.Buttons[i] = Scene.Clickable("Button" + i, null, i * 2f, -8f);
+                game.Buttons[i].AddComponent<SnailIndex>().simbol = Simbols[i];
+            }
+            game.SimbolPrefab = Host.MakePrefab(Scene.Seq("Simbol", null, 0, Simbols).gameObject).GetComponent<ObjectSequence>();
+            game.StarsFX = Scene.Effect<ParticleSystemCleaner>();
+            game.ClickFX = Scene.Clip("click");
+            game.GoodFX = Scene.Clip("good");
+            game.BadFX = Scene.Clip("bad");
+            game.lifeHud = Scene.Lives(3);
+            game.ToAsk = 2;
+            Host.Step();
+            return game;
+        }
+
+        /// <summary>The blanks of both sentences shown.</summary>
+        private static SnailIndex[] Blanks(SnailWordGame game) => game.Sentences
+            .SelectMany(s => s.CurrentChild.transform.Cast<Transform>()).Select(t => t.GetComponent<SnailIndex>()).Where(b => b != null).ToArray();
+
+        private static GameObject Button(SnailWordGame game, SnailIndex blank, bool same) => game.Buttons.First(b => (b.GetComponent<SnailIndex>().simbol == blank.simbol) == same);
+
+        [Fact]
+        public void EveryBlankGivenItsSymbolWins()
+        {
+            SnailWordGame game = Build();
+            for (int round = 0; round < game.ToAsk; round++)
+            {
+                SnailIndex[] blanks = Blanks(game);
+                Assert.Equal(4, blanks.Length);
+                foreach (SnailIndex blank in blanks)
+                {
+                    Assert.True(Host.Click(blank.gameObject));
+                    Assert.True(Host.Click(Button(game, blank, true)));
+                    Assert.Equal(blank.simbol, blank.transform.GetChild(1).GetComponent<ObjectSequence>().CurrentChild.name);
+                    Assert.False(Host.Click(blank.gameObject));
+                }
+                Assert.Null(Scene.Result);
+                Host.Run(2f);
+            }
+            Scene.Ends(1);
+            Assert.Equal(3, Scene.LivesLeft(game.lifeHud));
+        }
+
+        [Fact]
+        public void AWrongSymbolCostsALifeAndTheLastLifeLoses()
+        {
+            SnailWordGame game = Build();
+            SnailIndex blank = Blanks(game)[0];
+            for (int lives = 2; lives > 0; lives--)
+            {
+                Host.Click(Button(game, blank, false));
+                Host.Click(blank.gameObject);
+                Assert.Equal(lives, Scene.LivesLeft(game.lifeHud));
+            }
+            Host.Click(blank.gameObject);
+            Host.Click(Button(game, blank, false));
+            Scene.Ends(0);
+        }
+    }
+}
