@@ -91,11 +91,10 @@ public class WordSubStringGame : MainGameScript
         ThisWord.Add(LetterGroups[groupIndex].ToLower());
 
 
-        // GetTwoRandomWords was built with no repeats, so the two slots should differ. If it
-        // returns an earlier index, one slot is overwritten and the round holds fewer targets.
+        // GetTwoRandomWords draws without repeats, so the two slots differ.
         for (int i = 0; i < 2; i++)
         {
-            wIndex = GetTwoRandomWords.getRandom(false);
+            wIndex = GetTwoRandomWords.getRandom();
             do
             {
                 WordIndex = WordRandom.getRandom(false);
