@@ -249,7 +249,16 @@ namespace DG.Tweening
                 }
                 else if (tween.playing && tween.stamp != frame)
                 {
-                    tween.Advance(deltaTime);
+                    try
+                    {
+                        tween.Advance(deltaTime);
+                    }
+                    catch (System.Exception e)
+                    {
+                        // Logged like an exception in a script's message, so the frame goes on.
+                        World.errors.Add(e);
+                        Debug.LogException(e);
+                    }
                 }
             }
         }

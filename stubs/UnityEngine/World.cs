@@ -51,6 +51,7 @@ namespace UnityEngine
         private static readonly List<Object> pendingDestroy = new List<Object>();
         private static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
         private static Phase currentPhase = Phase.Update;
+        private static double clock;
 
         /// <summary>
         /// True from a reset until the first frame: the scene is being built, and Awake waits for
@@ -78,6 +79,7 @@ namespace UnityEngine
             errors.Clear();
             DG.Tweening.DOTween.Clear();
             Input.Clear();
+            clock = 0.0;
             Time.time = 0f;
             Time.frameCount = 0;
             loading = true;
@@ -241,7 +243,8 @@ namespace UnityEngine
             Time.frameCount++;
             Time.deltaTime = dt;
             Time.fixedDeltaTime = dt;
-            Time.time += dt;
+            clock += dt;
+            Time.time = (float)clock;
             currentPhase = Phase.Update;
             RunStarts();
             foreach (MonoBehaviour mb in Running())
