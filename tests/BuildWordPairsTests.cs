@@ -110,13 +110,12 @@ namespace Games.Tests
         public void RelistenReplaysThePairsSoundOnlyOnceItHasFinished()
         {
             BuildWordPairs game = Build();
-            var playing = typeof(BuildWordPairs).GetField("playingSound", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-            object first = playing.GetValue(game);
+            object first = Scene.Field<object>(game, "playingSound");
             Assert.True(Host.Click(game.relistenBtn));
-            Assert.Same(first, playing.GetValue(game));
+            Assert.Same(first, Scene.Field<object>(game, "playingSound"));
             Host.Run(1f);
             Host.Click(game.relistenBtn);
-            Assert.NotSame(first, playing.GetValue(game));
+            Assert.NotSame(first, Scene.Field<object>(game, "playingSound"));
         }
     }
 }

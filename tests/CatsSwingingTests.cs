@@ -47,9 +47,6 @@ namespace Games.Tests
             return game;
         }
 
-        private static object Get(CatsSwinging game, string field) =>
-            typeof(CatsSwinging).GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(game);
-
         /// <summary>Swings the player's seat into brick b at its height (Space or a click) and reports the contact.</summary>
         private static void Hit(CatsSwinging game, int b, bool click = false)
         {
@@ -76,7 +73,7 @@ namespace Games.Tests
             {
                 Assert.True(Scene.Play(() => game.canClick));
                 Assert.Equal(score >= 2, game.words[0].CurrentChildIndex >= 5);
-                Hit(game, (int)Get(game, "goodBrickIndex"), score == 0);
+                Hit(game, Scene.Field<int>(game, "goodBrickIndex"), score == 0);
                 Assert.Equal(score + 1, game.scoreNumbers[0].CurrentChildIndex);
             }
             Scene.Ends(1);
@@ -90,7 +87,7 @@ namespace Games.Tests
             for (uint score = 1; score <= 3; score++)
             {
                 Assert.True(Scene.Play(() => game.canClick));
-                int good = (int)Get(game, "goodBrickIndex");
+                int good = Scene.Field<int>(game, "goodBrickIndex");
                 Hit(game, (good + 1) % 3);
                 Assert.True(Scene.Play(() => game.scoreNumbers[1].CurrentChildIndex == score));
                 Assert.False(game.bricks[good].activeSelf);
@@ -103,12 +100,12 @@ namespace Games.Tests
         public void RelisteningWaitsForTheSoundToEnd()
         {
             CatsSwinging game = Build();
-            object spoken = Get(game, "playingSound");
+            object spoken = Scene.Field<object>(game, "playingSound");
             Assert.True(Host.Click(game.relistenButton));
-            Assert.Same(spoken, Get(game, "playingSound"));
+            Assert.Same(spoken, Scene.Field<object>(game, "playingSound"));
             Host.Run(game.clickFX.length + 0.1f);
             Host.Click(game.relistenButton);
-            Assert.NotSame(spoken, Get(game, "playingSound"));
+            Assert.NotSame(spoken, Scene.Field<object>(game, "playingSound"));
         }
     }
 }

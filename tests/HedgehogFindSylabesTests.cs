@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using EduUtils.Visual;
 using UnityEngine;
 using Xunit;
@@ -57,7 +56,7 @@ namespace Games.Tests
             return Host.MakePrefab(level.gameObject).GetComponent<HedgehogFindSylabes>();
         }
 
-        private static HedgehogFindSylabes Level(HedgehogFindSylabesLevelManager game) => (HedgehogFindSylabes)game.GetType().GetField("currentLevel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
+        private static HedgehogFindSylabes Level(HedgehogFindSylabesLevelManager game) => Scene.Field<HedgehogFindSylabes>(game, "currentLevel");
 
         // Four clicks turn an arrow down on the cell above an apple of (or not of) the syllable asked.
         private static ObjectSequence SteerToApple(HedgehogFindSylabes level, bool right)

@@ -1,4 +1,3 @@
-using System.Reflection;
 using EduUtils.Visual;
 using UnityEngine;
 using Xunit;
@@ -40,7 +39,7 @@ namespace Games.Tests
         }
 
         private static GameObject Current(JumpingMonkeys game) =>
-            (GameObject)typeof(JumpingMonkeys).GetField("currentMonkey", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
+            Scene.Field<GameObject>(game, "currentMonkey");
 
         /// <summary>Jumps the monkey once it may (it comes over the stack) and reports its contact with each of touches it comes near.</summary>
         private static GameObject Jump(JumpingMonkeys game, params GameObject[] touches)

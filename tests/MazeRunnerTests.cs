@@ -1,4 +1,3 @@
-using System.Reflection;
 using EduUtils.Visual;
 using UnityEngine;
 using Xunit;
@@ -56,7 +55,7 @@ namespace Games.Tests
             return piece;
         }
 
-        private static MazeRunner Level(MazeRunnerLevelManager game) => (MazeRunner)game.GetType().GetField("currentLevel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
+        private static MazeRunner Level(MazeRunnerLevelManager game) => Scene.Field<MazeRunner>(game, "currentLevel");
 
         private static ObjectSequence Gap(MazeRunner level, int i) => level.goodPieces[level.missingPieces[i]];
 

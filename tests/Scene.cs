@@ -1,4 +1,5 @@
 using System;
+using System.Reflection;
 using EduUtils.Events;
 using EduUtils.Interface;
 using EduUtils.Visual;
@@ -110,6 +111,14 @@ namespace Games.Tests
         public static AudioClip Clip(string name, float seconds = 0.5f)
         {
             return AudioClip.Create(name, (int)(seconds * 44100), 1, 44100, false);
+        }
+
+        /// <summary>
+        /// A private field of a script, as the inspector shows it.
+        /// </summary>
+        public static T Field<T>(object script, string name)
+        {
+            return (T)script.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(script);
         }
 
         /// <summary>

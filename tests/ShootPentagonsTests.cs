@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using EduUtils.Visual;
 using UnityEngine;
 using Xunit;
@@ -46,7 +45,7 @@ namespace Games.Tests
             return Host.MakePrefab(level.gameObject).GetComponent<ShootPentagons>();
         }
 
-        private static ShootPentagons Level(ShootPentagonsLevelManager game) => (ShootPentagons)game.GetType().GetField("currentLevel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game);
+        private static ShootPentagons Level(ShootPentagonsLevelManager game) => Scene.Field<ShootPentagons>(game, "currentLevel");
 
         private static Collider2D[] Bullets(ShootPentagons level) => level.transform.Cast<Transform>()
             .Where(c => c.CompareTag("bullet")).Select(c => c.GetComponent<Collider2D>()).ToArray();
