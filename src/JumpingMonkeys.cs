@@ -145,6 +145,8 @@ public class JumpingMonkeys : MainGameScript
 					// Falling to 4 units below the start without landing on a monkey counts as a
 					// miss; a landing kills this tween first.
 					currentMonkey.transform.DOMoveY (monkeyInitialY - 4f, monkeyJumpSpeed*1.5f).SetEase(Ease.InQuad).OnComplete (()=>{
+						// A monkey that took the last banana falls after the game is won, at no cost.
+						if (isEnd) return;
 						Debug.Log ("MONKEY FELL");
 
                         sManager.Play(badFXClip);

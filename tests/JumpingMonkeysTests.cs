@@ -85,13 +85,15 @@ namespace Games.Tests
         }
 
         [Fact]
-        public void TheLastBananaWinsAfterItsEffect()
+        public void TheLastBananaWinsAfterItsEffectAndItsMonkeysFallCostsNothing()
         {
             JumpingMonkeys game = Build(0f, "lastBanana");
-            Jump(game, banana, baseMonkey);
+            Jump(game, banana);
             Host.Step();
             Assert.True(Scene.Result == null && banana == null);
             Scene.Ends(1);
+            Host.Run(2f);
+            Assert.Equal((1, 3), (Scene.Result, Scene.LivesLeft(game.lifeHUD)));
         }
 
         [Fact]
