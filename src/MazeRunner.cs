@@ -106,6 +106,7 @@ public class MazeRunner : MonoBehaviour
         {
             if (this.AllGoodPiecesFound())
             {
+                this.canClick = false;
                 Debug.Log("GOOD PATH");
                 
                 if(this.DoSound != null)

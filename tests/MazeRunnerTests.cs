@@ -73,9 +73,11 @@ namespace Games.Tests
             MazeRunnerLevelManager game = Build();
             for (int l = 0; l < 2; l++)
             {
+                Assert.Null(Scene.Result);
                 MazeRunner level = Level(game);
                 Fill(level, 1, 1);
                 Fill(level, 0, 0);
+                Host.Click(level.okButton);
                 Host.Click(level.okButton);
                 Transform end = level.goodPieces[level.goodPieces.Length - 1].transform;
                 Assert.True(Scene.Play(() => level.rockarel.position == end.position));
