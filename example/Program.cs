@@ -72,6 +72,15 @@ public static class Program
             GameObject word = asked;
             Host.RunUntil(() => result != null || game.words.CurrentChild != word, 3f);
             Host.Run(1f);
+            if (result == null && game.words.CurrentChild == word)
+            {
+                int lives = 0;
+                foreach (Transform life in game.lifeHud.transform)
+                {
+                    lives += life.gameObject.activeSelf ? 1 : 0;
+                }
+                Console.WriteLine("Wrong! Lives left: " + lives);
+            }
         }
         Console.WriteLine(result == 1 ? "You won!" : "You lost.");
         return 0;
