@@ -62,8 +62,6 @@ namespace UnityEngine
     {
         public AudioClip clip;
 
-        public float volume = 1f;
-
         private float playStart = float.NegativeInfinity;
 
         public bool isPlaying => clip != null && Time.time < playStart + clip.length;
@@ -71,11 +69,6 @@ namespace UnityEngine
         public void Play()
         {
             playStart = Time.time;
-        }
-
-        public void Stop()
-        {
-            playStart = float.NegativeInfinity;
         }
     }
 
@@ -95,11 +88,6 @@ namespace UnityEngine
         public void Play()
         {
             playStart = Time.time;
-        }
-
-        public void Stop()
-        {
-            playStart = float.NegativeInfinity;
         }
 
         internal override void EngineAwake()
@@ -166,15 +154,6 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// How AddForce applies a force.
-    /// </summary>
-    public enum ForceMode2D
-    {
-        Force,
-        Impulse
-    }
-
-    /// <summary>
     /// A body that moves by its velocity each fixed step unless kinematic. Collision response is
     /// not simulated.
     /// </summary>
@@ -195,13 +174,13 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Force: velocity grows by force / mass over one fixed step; Impulse: by force / mass.
+        /// A force: velocity grows by force / mass over one fixed step.
         /// </summary>
-        public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
+        public void AddForce(Vector2 force)
         {
             if (!isKinematic)
             {
-                velocity += force / mass * (mode == ForceMode2D.Force ? Time.fixedDeltaTime : 1f);
+                velocity += force / mass * Time.fixedDeltaTime;
             }
         }
 

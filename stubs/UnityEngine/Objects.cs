@@ -368,12 +368,6 @@ namespace UnityEngine
             set => localEuler = value.Raw - (parentTransform is null ? Vector3.zero : parentTransform.WorldEuler);
         }
 
-        public Quaternion localRotation
-        {
-            get => Quaternion.Euler(localEuler);
-            set => localEuler = value.Raw;
-        }
-
         /// <summary>
         /// The world angles in degrees, each read in [0, 360).
         /// </summary>
@@ -382,16 +376,6 @@ namespace UnityEngine
             get => rotation.eulerAngles;
             set => rotation = Quaternion.Euler(value);
         }
-
-        public Vector3 localEulerAngles
-        {
-            get => localRotation.eulerAngles;
-            set => localEuler = value;
-        }
-
-        public Vector3 right => rotation * Vector3.right;
-
-        public Vector3 up => rotation * Vector3.up;
 
         public Vector3 TransformPoint(Vector3 point)
         {
@@ -410,8 +394,6 @@ namespace UnityEngine
         /// Moves along the transform's own axes.
         /// </summary>
         public void Translate(Vector3 translation) => position += rotation * translation;
-
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
 
         /// <summary>
         /// Turns by the given euler angles.
