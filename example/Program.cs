@@ -96,9 +96,11 @@ public static class Program
     private static ObjectSequence Sequence(string name, params string[] children)
     {
         ObjectSequence sequence = new GameObject(name).AddComponent<ObjectSequence>();
-        foreach (string child in children)
+        sequence.children = new GameObject[children.Length];
+        for (int i = 0; i < children.Length; i++)
         {
-            new GameObject(child).transform.parent = sequence.transform;
+            sequence.children[i] = new GameObject(children[i]);
+            sequence.children[i].transform.parent = sequence.transform;
         }
         return sequence;
     }

@@ -42,6 +42,7 @@ namespace Games.Tests
                 {
                     game.lettersAndWords[b].elements[g] = Scene.Seq("Group", game.words[b].transform, 0, "V0", "V1", "V2");
                 }
+                Scene.Listed(game.words[b]);
             }
             Host.Step();
             return game;

@@ -22,7 +22,7 @@ namespace Games.Tests
             string[] words = Enumerable.Range(0, 38).Select(n => "word" + n).ToArray();
             Func<string, float, int, ObjectSequence> word = (side, x, i) =>
                 Scene.Seq(side + "Word", Scene.Add<SpriteRenderer>(side + "Frame" + i, null, x, i).transform, 0, words);
-            Func<string, float, int, ObjectSequence> piece = (side, x, i) => Scene.Add<ObjectSequence>(side + "Piece" + i, null, x, i);
+            Func<string, float, int, ObjectSequence> piece = (side, x, i) => Scene.Listed(Scene.Add<ObjectSequence>(side + "Piece" + i, null, x, i));
             game.LeftWordsSequence = Enumerable.Range(0, 4).Select(i => word("Left", -10f, i)).ToArray();
             game.RightWordsSequence = Enumerable.Range(0, 4).Select(i => word("Right", 10f, i)).ToArray();
             game.LeftChessPieces = Enumerable.Range(0, 4).Select(i => piece("Left", 0f, i)).ToArray();

@@ -53,6 +53,7 @@ namespace Games.Tests
                     }
                 }
             }
+            Scene.Listed(level.word);
             return Host.MakePrefab(level.gameObject).GetComponent<HedgehogFindSylabes>();
         }
 

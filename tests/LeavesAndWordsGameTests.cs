@@ -30,6 +30,7 @@ namespace Games.Tests
                     leaf.gameObject.AddComponent<PolygonCollider2D>();
                 }
             }
+            Scene.Listed(game.Leaves);
             Host.Run(0.1f);
             return game;
         }

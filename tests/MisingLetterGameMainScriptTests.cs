@@ -29,6 +29,7 @@ namespace Games.Tests
                     word.AddComponent<MisingLetterScript>().Letter = Letters[w % 3];
                     Scene.Clickable("gap", word.transform, 0.5f);
                 }
+                Scene.Listed(game.Couch[i]);
             }
             game.tangle = Host.MakePrefab(Scene.Seq("Tangle", null, 0, Letters).gameObject);
             game.BadTanglePrefab = Scene.Seq("BadTangle", null, 0, Letters);

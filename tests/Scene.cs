@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using EduUtils.Events;
 using EduUtils.Interface;
@@ -72,6 +73,15 @@ namespace Games.Tests
                 Obj(child, seq.transform);
             }
             seq.currentChildIndex = current;
+            return Listed(seq);
+        }
+
+        /// <summary>
+        /// Lists the children a sequence holds so far as its alternatives, as the editor would.
+        /// </summary>
+        public static ObjectSequence Listed(ObjectSequence seq)
+        {
+            seq.children = seq.transform.Cast<Transform>().Select(child => child.gameObject).ToArray();
             return seq;
         }
 

@@ -25,6 +25,7 @@ namespace Games.Tests
                     box.AddComponent<BoxString>().str = Words[(s + b) % 3];
                 }
             }
+            Scene.Listed(game.TextSequence);
             game.BtnSequence = Words.Select((w, i) => Scene.Seq("Button", Scene.Obj("Holder" + i, null, i * 3f, -4f).transform, 0, w)).ToArray();
             foreach (ObjectSequence button in game.BtnSequence)
             {

@@ -24,7 +24,7 @@ namespace Games.Tests
                 bush.AddComponent<SpriteRenderer>();
                 Scene.Seq("Letter", bush.transform, 0, letter(k).ToUpper());
             }
-            game.LetterBushes = Host.MakePrefab(bushes.gameObject).GetComponent<ObjectSequence>();
+            game.LetterBushes = Host.MakePrefab(Scene.Listed(bushes).gameObject).GetComponent<ObjectSequence>();
             game.Positions = Letters.Select((l, i) => Scene.Obj("Position" + i, null, i * 4f, 3f).transform).ToArray();
             game.MushRooms = Letters.Select((l, i) => Scene.Seq("Mushroom" + i, null, 0, l)).ToArray();
             foreach (ObjectSequence mushroom in game.MushRooms)

@@ -33,6 +33,7 @@ namespace Games.Tests
                         }
                     }
                 }
+                Scene.Listed(sentence);
             }
             game.Buttons = new GameObject[3];
             for (int i = 0; i < 3; i++)

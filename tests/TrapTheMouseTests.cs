@@ -82,7 +82,9 @@ namespace Games.Tests
             for (int l = 0; l < 2; l++)
             {
                 TrapTheMouse level = game.currentLevel;
+                Assert.True(level.mouse.gameObject.activeInHierarchy);
                 StepUp(level);
+                Assert.True(level.mouse.gameObject.activeInHierarchy);
                 Click(level, 2, 4);
                 Assert.True(Scene.Play(() => game.currentLevel != level));
                 Host.Step();

@@ -37,7 +37,7 @@ namespace Games.Tests
                 {
                     Scene.Seq(kind, items.transform, 0, Enumerable.Range(0, 20).Select(n => kind + n).ToArray());
                 }
-                items.currentChildIndex = kinds[i] == "good" ? 0u : 1u;
+                Scene.Listed(items).currentChildIndex = kinds[i] == "good" ? 0u : 1u;
             }
             (game.lifeHUD, game.goodFX, game.badFX) = (Scene.Lives(lives), Scene.Clip("good"), Scene.Clip("bad"));
             game.StarsFX = Scene.Effect<ParticleSystemCleaner>();

@@ -17,6 +17,7 @@ namespace Games.Tests
             {
                 Scene.Seq(group, game.WordsSequence.transform, 0, group + "0", group + "1", group + "2", group + "3", group + "4");
             }
+            Scene.Listed(game.WordsSequence);
             game.CoverSequence = Scene.Seq("Cover", null, 0, "closed", "singular", "plural");
             game.CoverSequence.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
             game.SingularBasket = Scene.Clickable("SingularBasket", null, -5.7f, -4f);

@@ -33,6 +33,7 @@ namespace Games.Tests
                     Scene.Seq("Slot" + j, type, 0, "c", "g", "h", "e", "i");
                 }
             }
+            Scene.Listed(game.TypeSequence);
             game.StarsFX = Scene.Effect<ParticleSystemCleaner>();
             game.GoodFX = Scene.Clip("good");
             game.BadFX = Scene.Clip("bad");

@@ -33,6 +33,7 @@ namespace Games.Tests
                         Gap(Scene.Obj("Part" + j, child).transform, k + j).gameObject.AddComponent<BoxCollider2D>();
                     }
                 }
+                Scene.Listed(word);
             }
             Host.Run(0.1f);
             return game;

@@ -15,26 +15,11 @@ namespace EduUtils.Visual
         /// </summary>
         public uint currentChildIndex;
 
-        private GameObject[] childObjects;
-
         /// <summary>
-        /// The direct children, in order, as the scene names them.
+        /// The alternatives, in order, as the scene lists them. Only these are shown and hidden;
+        /// other children of the object are left alone.
         /// </summary>
-        public GameObject[] children
-        {
-            get
-            {
-                if (childObjects == null)
-                {
-                    childObjects = new GameObject[transform.childCount];
-                    for (int i = 0; i < childObjects.Length; i++)
-                    {
-                        childObjects[i] = transform.GetChild(i).gameObject;
-                    }
-                }
-                return childObjects;
-            }
-        }
+        public GameObject[] children;
 
         /// <summary>
         /// Index of the child shown.
@@ -60,7 +45,6 @@ namespace EduUtils.Visual
 
         private void Awake()
         {
-            childObjects = null;
             setCurrentChildIndex(currentChildIndex);
         }
 
