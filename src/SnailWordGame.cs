@@ -242,16 +242,16 @@ public class SnailWordGame : MainGameScript
             Instantiate(StarsFX, Snail.transform.position, Quaternion.identity);
             selectedButton = false;
             selectedSnail = false;
-            // The same maxIndex from the clicked spot's parent is compared against both counters.
+            // Only the clicked spot's own sentence is compared with its parent's maxIndex.
             MaxHiddenLettersIndex maxIndex = Snail.transform.parent.GetComponent<MaxHiddenLettersIndex>();
 
-            if (upIndex >= maxIndex.maxIndex)
+            if (sentenceIndex.index == 0 && upIndex >= maxIndex.maxIndex)
             {
                 // Slides a finished sentence off screen to x = -21 after a short delay.
                 Sentences[0].transform.DOMoveX(-21, 1f).SetDelay(.5f).SetEase(Ease.InOutBack);
             }
 
-            if (downIndex >= maxIndex.maxIndex)
+            if (sentenceIndex.index != 0 && downIndex >= maxIndex.maxIndex)
             {
                 Sentences[1].transform.DOMoveX(-21, 1f).SetDelay(.5f).SetEase(Ease.InOutBack);
             }

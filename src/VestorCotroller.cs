@@ -18,6 +18,7 @@ public class VestorCotroller : MonoBehaviour
     public Transform feet;
     public Transform head;
     public SpriteRenderer sRenderer;
+    public GameObject upArrow;
     public float accelaration = 0.1f;
     public float moveSpeed = 10f;
     public float jumpForce = 400f;
@@ -59,6 +60,7 @@ public class VestorCotroller : MonoBehaviour
             pressed.Add(KeyCode.RightArrow, false);
             pressed.Add(KeyCode.UpArrow, false);
             kBoard.KeyBoardEvent += KBoard_KeyBoardEvent;
+            upArrow.GetOrAddComponent<MouseEventSystem>().MouseEvent += doUpArrowClick;
             firstInit = false;
         }
         lastGroundedPosition = transform.position;

@@ -91,7 +91,8 @@ public class WordSubStringGame : MainGameScript
         ThisWord.Add(LetterGroups[groupIndex].ToLower());
 
 
-        // GetTwoRandomWords draws without repeats, so the two slots differ.
+        // GetTwoRandomWords starts full each round and draws without repeats, so the two slots differ.
+        GetTwoRandomWords.randomRule.Reset();
         for (int i = 0; i < 2; i++)
         {
             wIndex = GetTwoRandomWords.getRandom();

@@ -21,12 +21,12 @@ namespace Games.Tests
                 for (int k = 0; k < 13; k++)
                 {
                     MaxHiddenLettersIndex line = Scene.Add<MaxHiddenLettersIndex>("Line" + k, sentence.transform);
-                    line.maxIndex = 2;
+                    line.maxIndex = 2 - s;
                     for (int w = 0; w < 3; w++)
                     {
                         GameObject word = Scene.Obj("Word" + w, line.transform, w * 2f);
                         Scene.Seq("Look", word.transform, 0, "snail", "shell");
-                        if (w > 0)
+                        if (w > s)
                         {
                             word.AddComponent<BoxCollider2D>();
                             word.AddComponent<SnailIndex>().simbol = Simbols[(k + w) % 3];
@@ -65,13 +65,20 @@ namespace Games.Tests
             for (int round = 0; round < game.ToAsk; round++)
             {
                 SnailIndex[] blanks = Blanks(game);
-                Assert.Equal(4, blanks.Length);
-                foreach (SnailIndex blank in blanks)
+                Assert.Equal(3, blanks.Length);
+                // Filled alternately: the lower sentence's only blank comes between the upper's two.
+                foreach (SnailIndex blank in new[] { blanks[0], blanks[2], blanks[1] })
                 {
                     Assert.True(Host.Click(blank.gameObject));
                     Assert.True(Host.Click(Button(game, blank, true)));
                     Assert.Equal(blank.simbol, blank.transform.GetChild(1).GetComponent<ObjectSequence>().CurrentChild.name);
                     Assert.False(Host.Click(blank.gameObject));
+                    if (blank == blanks[2])
+                    {
+                        Host.Run(1.6f);
+                        Assert.Equal(0f, game.Sentences[0].transform.position.x, 3);
+                        Assert.Equal(-21f, game.Sentences[1].transform.position.x, 3);
+                    }
                 }
                 Assert.Null(Scene.Result);
                 Host.Run(2f);

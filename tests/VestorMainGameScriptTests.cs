@@ -22,6 +22,7 @@ namespace Games.Tests
             game = Scene.Add<VestorMainGameScript>("Game");
             GameObject v = (vestor = game.character = Scene.Add<VestorCotroller>("Vestor", null, 0f, 1f)).gameObject;
             (body, vestor.rBody, vestor.anim, vestor.sRenderer) = (v.AddComponent<BoxCollider2D>(), v.AddComponent<Rigidbody2D>(), v.AddComponent<Animator>(), v.AddComponent<SpriteRenderer>());
+            vestor.upArrow = Scene.Clickable("Up", null, 0f, -5f);
             (vestor.feet, vestor.head) = (Scene.Obj("Feet", v.transform, 0f, -0.5f).transform, Scene.Obj("Head", v.transform, 0f, 0.5f).transform);
             (vestor.groundLayer, vestor.breakableLayer, vestor.enemyLayer) = (1 << Ground, 1 << Brick, 1 << Enemy);
             game.Grounds = new GameObject[kinds.Length];
@@ -92,6 +93,25 @@ namespace Games.Tests
             Assert.False(Host.Contact(body, entered));
             Enter(2);
             Scene.Ends(0);
+        }
+
+        [Fact]
+        public void TheUpControlJumpsLikeTheUpArrowAndItsReleaseLetsGoOfIt()
+        {
+            Build(3, "good", "good");
+            int jumps = 0;
+            vestor.JumpSound += () => jumps++;
+            Host.Run(0.2f);
+            Assert.True(Host.Press(vestor.upArrow));
+            Host.Step();
+            Assert.True(jumps == 1 && vestor.rBody.velocity.y > 0f);
+            Host.Run(0.2f);
+            Host.Press(vestor.upArrow);
+            Host.Release(vestor.upArrow);
+            Host.Step();
+            vestor.ResetToGround();
+            Host.Run(0.1f);
+            Assert.Equal(1, jumps);
         }
 
         [Fact]

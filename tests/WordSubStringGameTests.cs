@@ -11,11 +11,11 @@ namespace Games.Tests
 
         private static WordSubStringGame Build()
         {
-            Scene.Begin(5);
+            Scene.Begin(4);
             WordSubStringGame game = Scene.Add<WordSubStringGame>("Game");
             string[] names = Enumerable.Range(0, 45).Select(k => Groups[k % 4] + k).ToArray();
-            game.Words = new ObjectSequence[4];
-            for (int i = 0; i < 4; i++)
+            game.Words = new ObjectSequence[5];
+            for (int i = 0; i < 5; i++)
             {
                 game.Words[i] = Scene.Seq("Word" + i, null, 0, names);
                 game.Words[i].gameObject.AddComponent<BoxCollider2D>();
@@ -38,7 +38,7 @@ namespace Games.Tests
             game.GoodFX = Scene.Clip("good");
             game.BadFX = Scene.Clip("bad");
             game.lifeHud = Scene.Lives(3);
-            game.ToAsk = 2;
+            game.ToAsk = 3;
             Host.Step();
             return game;
         }
@@ -56,7 +56,7 @@ namespace Games.Tests
             WordSubStringGame game = Build();
             for (int round = 0; round < game.ToAsk; round++)
             {
-                for (int ask = 0; ask < 4; ask++)
+                for (int ask = 0; ask < 5; ask++)
                 {
                     Assert.Null(Scene.Result);
                     ObjectSequence word = Holding(game, true)[0];
