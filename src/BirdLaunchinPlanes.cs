@@ -314,9 +314,9 @@ public class BirdLaunchinPlanes : MainGameScript
 			return;
 
 		
-		// Holding Space counts as well as clicking, but canClick drops right away, so each plane
-		// launches only once.
-		if ((Input.GetMouseButtonDown (0) || Input.GetKey (KeyCode.Space)) ) {
+		// Pressing Space counts as well as clicking; canClick drops right away, so each plane
+		// launches only once, and a held Space does not launch the next one.
+		if ((Input.GetMouseButtonDown (0) || Input.GetKeyDown (KeyCode.Space)) ) {
 			canClick = false;
 			LaunchPlane ();
 		}
@@ -335,7 +335,7 @@ public class BirdLaunchinPlanes : MainGameScript
 		// The plane is detached before launch, so the launcher's movement no longer affects it.
 		currentPlane.transform.parent = null;
 		currentPlane.AddComponent<ColliderEventSystem> ().TriggerEntered += PlaneColliderEntered;
-		currentPlane.AddComponent<ColliderEventSystem> ().ColliderEntered += WallHit;
+		currentPlane.GetComponent<ColliderEventSystem> ().ColliderEntered += WallHit;
 		Geom.launchObj(currentPlane, currentPlane.transform.position, launchTarget.position, launchVelocity);
 	}
 

@@ -104,8 +104,12 @@ public class ChessWordsGame : MainGameScript
         UsedPieces.Clear();
         for (int i = 0; i < LeftWordsSequence.Length; i++)
         {
-            // Draws until it gets an even index not used before. usedIndexes is never cleared, so
-            // a left word appears at most once per game.
+            // Draws until it gets an even index not used before, so a left word appears once until
+            // all 19 even indices from 0 to 36 have been used; then only this round's stay barred.
+            if (usedIndexes.Count >= 19)
+            {
+                usedIndexes.RemoveRange(0, usedIndexes.Count - i);
+            }
             do
             {
                 WordIndex = WordsRandom.getRandom();

@@ -89,9 +89,9 @@ public class HedgehogFindSylabes : MonoBehaviour {
             } else {
                 cells[x].arrow.Rotate(new Vector3(0f, 0f, 90f));
 
-                // Euler angles are normalised to 0..360, so after four turns the value may read 0
-                // or 360; both count as a full turn.
-                if (cells[x].arrow.eulerAngles.z == 0f || cells[x].arrow.eulerAngles.z == 360f) {
+                // Euler angles are normalised to 0..360, so after four turns the value reads about 0
+                // or about 360; within a degree of either counts as a full turn.
+                if (cells[x].arrow.eulerAngles.z <= 1f || cells[x].arrow.eulerAngles.z >= 359f) {
                     Destroy(cells[x].arrow.gameObject);
 
                     cells[x].arrow = null;

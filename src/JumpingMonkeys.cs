@@ -115,9 +115,9 @@ public class JumpingMonkeys : MainGameScript
         }
 		if (currentMonkey != null)
         {
-			// GetKey fires while held, but canClick is cleared straight away so a jump starts only
-			// once.
-			if (Input.GetMouseButtonDown(0) || Input.GetKey(KeyCode.Space))
+			// Like the click, Space counts when pressed, not while held, so a held key does not make
+			// the next monkey jump.
+			if (Input.GetMouseButtonDown(0) || Input.GetKeyDown(KeyCode.Space))
 			{
 				canClick = false;
 				

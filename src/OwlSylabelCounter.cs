@@ -167,12 +167,14 @@ public class OwlSylabelCounter : MainGameScript
         // Wrong clicks are remembered per word only.
         badClicks = new List<int>();
         int index = -1;
-        // Draws until an unasked word is found; if every word has been asked or all remaining
-        // share lastAsked's count, this loop never ends, so toAsk must stay below the word count.
+        // Draws until an unasked word is found whose count differs from the last one; if every word
+        // has been asked or all remaining share lastAsked's count, this loop never ends, so toAsk
+        // must stay below the word count. A word passed over stays in the pool for later.
         while(!isGoodIndex(index))
         {
-            index = wordRandom.getRandom(true);
+            index = wordRandom.getRandom(false);
         }
+        lastAsked = getCount(words.children[index].name);
         words.setCurrentChildIndex(index);
 
         for (int i = 0; i < baloons.Length; i++)
@@ -196,7 +198,7 @@ public class OwlSylabelCounter : MainGameScript
         if (index == -1)
             return false;
 
-        // lastAsked is compared against a syllable count, not a word index.
+        // lastAsked is the syllable count of the word asked before.
         return this.getCount(words.children[index].name) != this.lastAsked && !asked.Contains(index);
     }
 

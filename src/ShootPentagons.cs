@@ -118,13 +118,13 @@ public class ShootPentagons : MonoBehaviour {
     }
 
     /// <summary>
-    /// The level ends when the good count reaches zero; the level-done event fires only after the
-    /// celebration particles finish.
+    /// The level ends once, when the good count reaches zero; the level-done event fires only after
+    /// the celebration particles finish.
     /// </summary>
     public void RemoveGoodPentagons() {
         goodPentagons--;
 
-        if (goodPentagons <= 0) {
+        if (goodPentagons <= 0 && !isEndLevel) {
             isEndLevel = true;
 
             hipoHead.setCurrentChildIndex(1);

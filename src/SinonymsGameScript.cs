@@ -115,8 +115,12 @@ public class SinonymsGameScript : MainGameScript {
         // Each round picks two distinct even pair starts, e.g. min 0, max 10 gives Random.Range(0,
         // 5) * 2, one of 0, 2, 4, 6, 8.
         for (int i = 0; i < 2; i++) {
-            // UsedNumbers is never cleared, so pairs are not repeated across rounds; the loop
-            // spins forever once every even start has been used.
+            // Pairs are not repeated across rounds until every even start has been used; then only
+            // this round's pick stays barred, so the loop always finds one.
+            if (UsedNumbers.Count >= max / 2 - min / 2) {
+                UsedNumbers.Clear();
+                UsedNumbers.AddRange(GoodNumbers);
+            }
             do {
                 number = (Random.Range(min / 2, max / 2)) * 2;
             } while (UsedNumbers.Contains(number));

@@ -41,8 +41,8 @@ public class SnailWordGame : MainGameScript
     int targetIndex;
     GameObject Snail;
     /// <summary>
-    /// Never cleared, so sentence indices stay unique across all rounds; the do-while in DoStart
-    /// loops forever once every index the randomizer can return is used.
+    /// Sentence indices shown, unique across rounds until the randomizer's pool refills; then only
+    /// the current round's stay.
     /// </summary>
     List<int> UsedNumbers = new List<int>();
     public bool CanClick = true;
@@ -116,6 +116,10 @@ public class SnailWordGame : MainGameScript
 
             do
             {
+                if (!SnailSentenceRandom.randomRule.hasNumbersLeft())
+                {
+                    UsedNumbers.RemoveRange(0, UsedNumbers.Count - i);
+                }
                 sentenceIndex = SnailSentenceRandom.getRandom();
             }
             while (UsedNumbers.Contains(sentenceIndex));

@@ -160,9 +160,8 @@ public class WordSubStringGame : MainGameScript
     private void SetLacatGroup()
     {
         canClick = true;      
-         // Random.Range with ints excludes the upper bound, so the last entry of LacatLetters is
-         // never drawn unless it is the only one.
-         lacatIndex = Random.Range(0, LacatLetters.Count - 1);
+         // Random.Range with ints excludes the upper bound, so any entry of LacatLetters can be drawn.
+         lacatIndex = Random.Range(0, LacatLetters.Count);
          lacatString = LacatLetters[lacatIndex].ToString();
                 // The TypeSequence child order is chi, ghe, che, ghi at indices 0 to 3.
                 if(lacatString == "ghe")

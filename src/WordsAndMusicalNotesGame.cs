@@ -257,7 +257,7 @@ public class WordsAndMusicalNotesGame : MainGameScript
             {
                 CorrectedIndex++;
                 Debug.Log("Good!");
-                lastTarget.transform.DOScale(1f, 0.3f).SetDelay(0.3f);
+                lastWordTarget.transform.parent.transform.GetChild(0).transform.DOScale(1f, 0.3f).SetDelay(0.3f);
 
                 MyLetter.GetComponent<BoxCollider2D>().enabled = false;
                 sManager.Play(goodFXClip);
@@ -281,7 +281,7 @@ public class WordsAndMusicalNotesGame : MainGameScript
                 canClick = true;
                 Buttons[btnIndex].transform.DOScale(1f, 0.2f).SetEase(Ease.OutBack).SetDelay(0.3f); ;
                 Debug.Log("Bad");
-                lastTarget.transform.DOScale(1f, 0.3f).SetDelay(0.3f);
+                lastWordTarget.transform.parent.transform.GetChild(0).transform.DOScale(1f, 0.3f).SetDelay(0.3f);
                 sManager.Play(badFXClip);
                 // Returns on the last life, so the selections are not cleared after die(0).
                 if (lifeHud.decreaseLifes() <= 0)

@@ -17,7 +17,8 @@ namespace Games.Tests
             game.StarsFX = Scene.Effect<ParticleSystemCleaner>();
             game.orangeCadru = new Sprite();
             game.whiteCadru = new Sprite();
-            game.ToAsk = 1;
+            // Five rounds of four left words: more than the 19 left words, so some come back.
+            game.ToAsk = 4;
             game.jDuration = 1;
             string[] words = Enumerable.Range(0, 38).Select(n => "word" + n).ToArray();
             Func<string, float, int, ObjectSequence> word = (side, x, i) =>
@@ -59,12 +60,12 @@ namespace Games.Tests
         public void MatchingEveryHighlightedWordForRounds0ToToAskWins()
         {
             ChessWordsGame game = Build();
-            for (int step = 0; step < 8; step++)
+            for (int step = 0; step < 20; step++)
             {
                 Match(game, step % 2 == 1);
             }
             Scene.Ends(1);
-            Assert.Equal(1, game.Asked);
+            Assert.Equal(4, game.Asked);
             Assert.Equal(3, Scene.LivesLeft(game.lifeHud));
         }
 

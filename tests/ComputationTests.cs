@@ -9,6 +9,8 @@ namespace Games.Tests
         public void HalfASecondInTheBallIsPushedDownToASideAndBouncesAtItsSpeed()
         {
             Scene.Begin(2);
+            // The ball comes into a scene that has run for a second.
+            Host.Run(1f);
             Computation ball = Scene.Add<Computation>("Ball");
             ball.speed = 2f;
             Rigidbody2D body = ball.gameObject.AddComponent<Rigidbody2D>();
@@ -18,12 +20,12 @@ namespace Games.Tests
             Host.Run(0.48f);
             Assert.Equal(Vector2.zero, body.velocity);
             Host.Run(0.04f);
-            // A force of (±20, -15) * Time.time (0.52: half a second after Start) * speed over one 0.02 s step.
-            Assert.Equal(0.416f, Mathf.Abs(body.velocity.x), 3);
-            Assert.Equal(-0.312f, body.velocity.y, 3);
+            // A force of (±20, -15) * 0.5 (the time since Start) * speed over one 0.02 s step.
+            Assert.Equal(0.4f, Mathf.Abs(body.velocity.x), 3);
+            Assert.Equal(-0.3f, body.velocity.y, 3);
             Vector3 before = ball.transform.position;
             Host.Run(1f);
-            Assert.Equal(-0.312f, ball.transform.position.y - before.y, 3);
+            Assert.Equal(-0.3f, ball.transform.position.y - before.y, 3);
             Vector2 v = body.velocity;
             Assert.True(Host.Contact(ballCollider, paddle));
             // Vertical part halved and bent by a third of the paddle's, the speed kept at speed.
@@ -31,6 +33,10 @@ namespace Games.Tests
             Assert.Equal(bent.x, body.velocity.x, 4);
             Assert.Equal(bent.y, body.velocity.y, 4);
             Assert.Equal(2f, body.velocity.magnitude, 4);
+            // A wall without a body bends nothing.
+            v = body.velocity;
+            Assert.True(Host.Contact(ballCollider, Scene.Clickable("Wall", null, 5f).GetComponent<Collider2D>()));
+            Assert.Equal(new Vector2(v.x, v.y / 2f).normalized * 2f, body.velocity);
             Assert.Empty(Host.Errors);
         }
     }

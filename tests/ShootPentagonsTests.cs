@@ -110,9 +110,14 @@ namespace Games.Tests
             level = Level(game);
             Assert.All(level.pentagons, p => Assert.True(p != null));
             Shoot(level, 0);
-            // It falls as the physics engine would drop it.
+            // It falls as the physics engine would drop it, and then another during the celebration.
             level.pentagons[1].transform.position = new Vector3(1.5f, -7f, 0f);
+            Host.Step();
+            level.pentagons[3].gameObject.AddComponent<PentagonController>().mainScript = level;
+            level.pentagons[3].transform.position = new Vector3(4.5f, -7f, 0f);
             Assert.True(Scene.Play(() => Level(game) != level));
+            Host.Run(1f);
+            Assert.Null(Scene.Result);
             Assert.Equal(1, game.currentLevelIndex);
             Assert.Empty(Host.Errors);
         }

@@ -32,7 +32,8 @@ namespace Games.Tests
             game.GoodFX = Scene.Clip("good");
             game.BadFX = Scene.Clip("bad");
             game.lifeHud = Scene.Lives(3);
-            game.ToAsk = 2;
+            // Three rounds: more pairs than the five even starts from 0 to 8.
+            game.ToAsk = 3;
             Host.Step();
             return game;
         }

@@ -47,7 +47,8 @@ namespace Games.Tests
             game.GoodFX = Scene.Clip("good");
             game.BadFX = Scene.Clip("bad");
             game.lifeHud = Scene.Lives(3);
-            game.ToAsk = 2;
+            // Seven rounds: more sentences than the 13 each sequence holds.
+            game.ToAsk = 7;
             Host.Step();
             return game;
         }
