@@ -149,7 +149,9 @@ public class SnailWordGame : MainGameScript
         foreach (GameObject EmptySnail in EmptySnails)
         {
             // Blank spots come from freshly chosen sentence children each round, so the handler is
-            // added to the new set.
+            // added to the new set; a line shown again takes clicks again, with one handler.
+            EmptySnail.GetComponent<BoxCollider2D>().enabled = true;
+            EmptySnail.GetOrAddComponent<MouseEventSystem>().MouseEvent -= SnailHasClicked;
             EmptySnail.GetOrAddComponent<MouseEventSystem>().MouseEvent += SnailHasClicked;
         }
 

@@ -47,8 +47,8 @@ namespace Games.Tests
             game.GoodFX = Scene.Clip("good");
             game.BadFX = Scene.Clip("bad");
             game.lifeHud = Scene.Lives(3);
-            // Seven rounds: more sentences than the 13 each sequence holds.
-            game.ToAsk = 7;
+            // Fourteen rounds: each sequence shows more lines than the 13 it holds.
+            game.ToAsk = 14;
             Host.Step();
             return game;
         }
@@ -67,11 +67,12 @@ namespace Games.Tests
             {
                 SnailIndex[] blanks = Blanks(game);
                 Assert.Equal(3, blanks.Length);
-                // Filled alternately: the lower sentence's only blank comes between the upper's two.
+                // Filled alternately: the lower sentence's only blank comes between the upper's two;
+                // every other round the symbol is picked before the blank.
                 foreach (SnailIndex blank in new[] { blanks[0], blanks[2], blanks[1] })
                 {
-                    Assert.True(Host.Click(blank.gameObject));
-                    Assert.True(Host.Click(Button(game, blank, true)));
+                    Assert.True(Host.Click(round % 2 == 0 ? blank.gameObject : Button(game, blank, true)));
+                    Assert.True(Host.Click(round % 2 == 0 ? Button(game, blank, true) : blank.gameObject));
                     Assert.Equal(blank.simbol, blank.transform.GetChild(1).GetComponent<ObjectSequence>().CurrentChild.name);
                     Assert.False(Host.Click(blank.gameObject));
                     if (blank == blanks[2])
