@@ -21,7 +21,7 @@ public class BounceTowardPlayer : MonoBehaviour {
         topRight = Camera.main.ScreenToWorldPoint(new Vector2(Screen.width, Screen.height));
         
         direction = Vector2.one.normalized;
-        base.transform.gameObject.GetOrAddComponent<ColliderEventSystem>().TriggerEntered += BallTriggerEntered;
+        gameObject.GetOrAddComponent<ColliderEventSystem>().TriggerEntered += BallTriggerEntered;
     }
     
     private void BallTriggerEntered(ColliderEventSystem eventTarget, Collider2D other){

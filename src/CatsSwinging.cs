@@ -327,7 +327,7 @@ public class CatsSwinging : MainGameScript {
             if(i==goodPosition){
                 lettersAndWords[i][currentLetterOrWord].setCurrentChildIndex(goodLetterOrWordIndex);
                 // Assumes each word display's parent is one of the bricks.
-                goodBrickIndex = Array.IndexOf<GameObject>(bricks, words[i].transform.parent.gameObject);
+                goodBrickIndex = Array.IndexOf(bricks, words[i].transform.parent.gameObject);
             }else{
                 int localLetterOrWordIndex;
                 do{

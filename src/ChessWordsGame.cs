@@ -186,8 +186,8 @@ public class ChessWordsGame : MainGameScript
 
         for (int i = 0; i < LeftWordsSequence.Length; i++)
         {
-            LeftWordsSequence[i].transform.parent.transform.DOMoveX(-7.19f, 0.5f);
-            RightWordsSequence[i].transform.parent.transform.DOMoveX(7.19f, 0.5f);
+            LeftWordsSequence[i].transform.parent.DOMoveX(-7.19f, 0.5f);
+            RightWordsSequence[i].transform.parent.DOMoveX(7.19f, 0.5f);
             yield return new WaitForSeconds(0.1f);
         }
 
@@ -267,8 +267,8 @@ public class ChessWordsGame : MainGameScript
                     RightChessPieces[value].GetComponent<BoxCollider2D>().enabled = false;
                     UsedPieces.Add(RightChessPieces[value].gameObject);
 
-                    LeftWordsSequence[stepIndex].transform.parent.transform.DOMoveX(-13f, 1f).SetEase(Ease.OutBack);
-                    RightWordsSequence[value].transform.parent.transform.DOMoveX(13f, 1f).SetEase(Ease.OutBack);
+                    LeftWordsSequence[stepIndex].transform.parent.DOMoveX(-13f, 1f).SetEase(Ease.OutBack);
+                    RightWordsSequence[value].transform.parent.DOMoveX(13f, 1f).SetEase(Ease.OutBack);
 
                     stepIndex++;
 

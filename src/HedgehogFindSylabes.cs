@@ -83,7 +83,7 @@ public class HedgehogFindSylabes : MonoBehaviour {
             }
 
             if (cells[x].arrow == null) {
-                GameObject arrow = (GameObject) Instantiate (arrowPrefab, target.transform.position, Quaternion.identity);
+                GameObject arrow = Instantiate (arrowPrefab, target.transform.position, Quaternion.identity);
                 arrow.transform.parent = target.transform;
                 cells[x].arrow = arrow.transform;
             } else {

@@ -76,7 +76,7 @@ public class JumpingMonkeys : MainGameScript
     private void SpawnMonkey()
     {
 		moveMonkeyX = monkeyMoveMinX;
-        currentMonkey = Instantiate(monkeyPrefab, new Vector3(monkeySpwnPoint.position.x, monkeySpwnPoint.position.y, 0), Quaternion.identity) as GameObject;
+        currentMonkey = Instantiate(monkeyPrefab, new Vector3(monkeySpwnPoint.position.x, monkeySpwnPoint.position.y, 0), Quaternion.identity);
 		monkeySortingOrder++;
 		foreach (Transform t in currentMonkey.transform) {
 			SpriteRenderer s = t.gameObject.GetComponent<SpriteRenderer> ();

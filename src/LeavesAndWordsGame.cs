@@ -117,10 +117,10 @@ public class LeavesAndWordsGame : MainGameScript {
         do {
             WordIndex = GetRandomWord.getRandom();
             if (lvlIndex <= 4) {
-                Word = thisindex == 0 ? M_Letters[WordIndex].ToLower().ToString() : N_Letters[WordIndex].ToLower().ToString();
+                Word = thisindex == 0 ? M_Letters[WordIndex].ToLower() : N_Letters[WordIndex].ToLower();
 
             } else {
-                Word = MN_Letters[WordIndex].ToLower().ToString();
+                Word = MN_Letters[WordIndex].ToLower();
             }
 
         } while (UsedWords.Contains(Word));
@@ -173,7 +173,7 @@ public class LeavesAndWordsGame : MainGameScript {
 
         for (int j = 0; j < Word.Length; j++) {
             SpawnPosition = new Vector3(LeavesSequence[j].transform.position.x, LeavesSequence[j].transform.position.y, 0);
-            ObjectSequence HipoLetter = Instantiate(LetterSequence, SpawnPosition, Quaternion.identity) as ObjectSequence;
+            ObjectSequence HipoLetter = Instantiate(LetterSequence, SpawnPosition, Quaternion.identity);
             SpawnedLetters.Add(HipoLetter.gameObject);
 
             for (int a = 0; a < Leaves.CurrentChild.transform.childCount; a++) {
@@ -183,7 +183,7 @@ public class LeavesAndWordsGame : MainGameScript {
             for (int i = 0; i < HipoLetter.transform.childCount; i++) {
                 // Letter children are matched by name against the word's lowercase characters, so
                 // letter prefabs must be named that way.
-                if (HipoLetter.transform.GetChild(i).name.ToString() == Word[j].ToString()) {
+                if (HipoLetter.transform.GetChild(i).name == Word[j].ToString()) {
                     HipoLetter.setCurrentChildIndex(i);
                     break;
                 }
@@ -193,7 +193,7 @@ public class LeavesAndWordsGame : MainGameScript {
             LeavesSequence[j].gameObject.GetOrAddComponent<SequenceMouseEvent>().MouseEvent -= LeaveClicked;
             // Every m or n leaf becomes clickable, and the last one seen becomes HiddenLetter; in
             // single-letter levels the words are chosen to contain only one.
-            if (HipoLetter.CurrentChild.name.ToString() == N || HipoLetter.CurrentChild.name.ToString() == M) {
+            if (HipoLetter.CurrentChild.name == N || HipoLetter.CurrentChild.name == M) {
 
                 LeavesSequence[j].gameObject.GetOrAddComponent<SequenceMouseEvent>().MouseEvent += LeaveClicked;
                 LeavesSequence[j].setCurrentChildIndex(0);
@@ -202,7 +202,7 @@ public class LeavesAndWordsGame : MainGameScript {
                 BadLeaf = LeavesSequence[j];
                 // letterIndex matches the button order: button 0 is n and button 1 is m.
                 if (lvlIndex <= 4) {
-                    switch (HipoLetter.CurrentChild.name.ToString()) {
+                    switch (HipoLetter.CurrentChild.name) {
                         case "n":
                             letterIndex = 0;
                             break;
@@ -231,7 +231,7 @@ public class LeavesAndWordsGame : MainGameScript {
 
     void Resset() {
         foreach (GameObject gm in SpawnedLetters) {
-            Destroy(gm.gameObject);
+            Destroy(gm);
         }
         Destroy(HiddenLetter);
     }
@@ -308,7 +308,7 @@ public class LeavesAndWordsGame : MainGameScript {
 
         hipoLetter = ThisTarget.CurrentChild.transform.GetChild(0).GetComponent<ObjectSequence>().CurrentChild.gameObject;
 
-        bonga = ThisTarget.CurrentChild.transform.GetChild(0).GetComponent<ObjectSequence>().CurrentChild.name.ToString().ToLower();
+        bonga = ThisTarget.CurrentChild.transform.GetChild(0).GetComponent<ObjectSequence>().CurrentChild.name.ToLower();
 
         if (bonga == N) {
             letterIndex = 0;

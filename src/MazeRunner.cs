@@ -66,7 +66,7 @@ public class MazeRunner : MonoBehaviour
 
                 // Each sample shows exactly the sprite and rotation of one hidden cell, so the
                 // samples are the answers in shuffled cell order.
-                samplePieces[i].setCurrentChildIndex((int)goodPieces[ran].CurrentChildIndex);
+                samplePieces[i].setCurrentChildIndex(goodPieces[ran].CurrentChildIndex);
                 samplePieces[i].CurrentChild.transform.rotation = goodPieces[ran].CurrentChild.transform.rotation;
             }
 
@@ -86,7 +86,7 @@ public class MazeRunner : MonoBehaviour
                 bColl.size = new Vector2(2.1f, 2.1f);
                 goodPieces[missingPieces[i]].gameObject.AddComponent<SequenceMouseEvent>().MouseEvent += this.MissingPieceClicked;
 
-                samplePieces[i].setCurrentChildIndex((int)goodPieces[missingPieces[i]].CurrentChildIndex);
+                samplePieces[i].setCurrentChildIndex(goodPieces[missingPieces[i]].CurrentChildIndex);
                 samplePieces[i].CurrentChild.transform.rotation = goodPieces[missingPieces[i]].CurrentChild.transform.rotation;
             }
         }
@@ -195,7 +195,7 @@ public class MazeRunner : MonoBehaviour
             }
 
             sr.enabled = true;
-            target.setCurrentChildIndex((int)this.samplePieceSelected.CurrentChildIndex);
+            target.setCurrentChildIndex(this.samplePieceSelected.CurrentChildIndex);
             // Rotation goes on the cell's own transform, while AllGoodPiecesFound compares that
             // transform with the rotation recorded at start.
             target.transform.rotation = this.samplePieceSelected.CurrentChild.transform.rotation;

@@ -156,10 +156,10 @@ public class MisingLetterGameMainScript : MainGameScript {
 		// TangleHitTheHead, when the flying letter reaches the head.
 		canClick = false;
 		MisingLetterScript ms = CouchTangles [downTargetIndex].transform.parent.GetComponent<MisingLetterScript>();
-		string downString = ms.Letter.ToString();
+		string downString = ms.Letter;
 		// The top letter is matched by its current child's GameObject name, so those names must
 		// equal the Letter strings on the words.
-		string upString = TanglesSequence [upTargetIndex].CurrentChild.name.ToString();
+		string upString = TanglesSequence [upTargetIndex].CurrentChild.name;
 		CouchTangles [downTargetIndex].transform.DOScale (1f, 0.2f).OnComplete(()=>{
 			
 			for (int i = 0; i < TanglesSequence.Length; i++) {
@@ -172,20 +172,20 @@ public class MisingLetterGameMainScript : MainGameScript {
 			}
 			if(isEquals){
 				GameObject o = Instantiate(tangle, TanglesSequence[upTargetIndex].transform.position, Quaternion.identity);
-				o.GetComponent<ObjectSequence>().setCurrentChildIndex((int)TanglesSequence[upTargetIndex].CurrentChildIndex);
+				o.GetComponent<ObjectSequence>().setCurrentChildIndex(TanglesSequence[upTargetIndex].CurrentChildIndex);
 				
 				Head.setCurrentChildIndex(1);
 				o.transform.DOMove (CouchTangles [downTargetIndex].transform.position, 0.1f).OnComplete(()=>
 				{
-					o.transform.parent = CouchTangles [downTargetIndex].transform.parent.transform;
+					o.transform.parent = CouchTangles [downTargetIndex].transform.parent;
 					o.transform.DOScale (0.76f, 0.3f);
-					CouchTangles [downTargetIndex].gameObject.SetActive (false);
+					CouchTangles [downTargetIndex].SetActive (false);
 					// A round is complete once the number of correct placements reaches the number
 					// of couch words.
 					UsedIndexes.Add (upTargetIndex);
 					clickedDown = false;
 					clickedUp = false;
-					Instantiate (StarsFX, (Vector3)Vector2.zero, Quaternion.identity);
+					Instantiate (StarsFX, Vector3.zero, Quaternion.identity);
 					Debug.Log ("Good!");
 					sManager.Play(goodFXClip);
 					StartCoroutine(ReturnHead());

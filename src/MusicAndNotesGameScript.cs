@@ -117,7 +117,7 @@ public class MusicAndNotesGameScript :  MainGameScript {
 			// Notes start at minY with a random x in [minX, maxX); NotesDestroyer then moves them
 			// upward.
 			spawnPosition = new Vector3(Random.Range(minX,maxX),minY);
-			ObjectSequence thisNote = Instantiate(Note, spawnPosition, Quaternion.identity) as ObjectSequence;
+			ObjectSequence thisNote = Instantiate(Note, spawnPosition, Quaternion.identity);
 			// Counts spawns so that every fourth note uses child 0; the other three use child 1,
 			// the one that scores.
 			maxGoodIndex ++;
@@ -146,7 +146,7 @@ public class MusicAndNotesGameScript :  MainGameScript {
 	private void ClickedNote(ObjectSequence target,MouseEventType type) {
 		if(type == MouseEventType.CLICK && canClick) {
 			// Only child 1 scores; clicking any other note costs a life.
-			if((int)target.CurrentChildIndex == 1) {
+			if(target.CurrentChildIndex == 1) {
 				Debug.Log("Good!");
 				sManager.Play(goodFXClip);
 				Number ++;

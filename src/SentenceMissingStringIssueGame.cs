@@ -167,7 +167,7 @@ public class SentenceMissingStringIssueGame : MainGameScript {
 			sManager.Play(clickFXClip);
 			// The child's GameObject name is the answer text, so renaming it in the scene changes
 			// which box it matches.
-			bString = (BtnSequence[btnIndex].CurrentChild.name).ToString();
+			bString = BtnSequence[btnIndex].CurrentChild.name;
 			downSelected = true;
 			
 			// A check runs only once both a button and a box have been chosen, in either order.
@@ -206,7 +206,7 @@ public class SentenceMissingStringIssueGame : MainGameScript {
 	private void DoCheck(string wordString, string BtnString) {
 		// Input is locked until the 0.3 s delay and the fade back finish and the result is known.
 		canClick = false;
-        BtnSequence[btnIndex].transform.parent.transform.DOScale(1f,.3f).SetDelay(0.3f);
+        BtnSequence[btnIndex].transform.parent.DOScale(1f,.3f).SetDelay(0.3f);
         MissingStrings.MissingStrings[targetIndex].GetComponent<SpriteRenderer>().DOColor(Color.white,0.3f).SetDelay(0.3f).OnComplete(() => {
 			if(CheckStrings(wordString, BtnString)) {
 				Debug.Log("Good!");
@@ -268,7 +268,7 @@ public class SentenceMissingStringIssueGame : MainGameScript {
 	/// <param name="targetIndex">Target index.</param>
 	private void ButtonsTransform(int targetIndex) {
 		var scale = 1.1f;
-		BtnSequence[targetIndex].transform.parent.transform.DOScale(scale,0.3f);
+		BtnSequence[targetIndex].transform.parent.DOScale(scale,0.3f);
 		// Returns the previously chosen button to normal size, so at most one button stays
 		// enlarged.
 		if(targetIndex != lastTargetIndex) {

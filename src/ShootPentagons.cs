@@ -99,7 +99,7 @@ public class ShootPentagons : MonoBehaviour {
                 if (DoSound != null)
                     DoSound(2);
 
-                GameObject bullet = Instantiate(bulletPrefab, bulletLaunchPoint.position, Quaternion.identity) as GameObject;
+                GameObject bullet = Instantiate(bulletPrefab, bulletLaunchPoint.position, Quaternion.identity);
 
                 // Bullets are parented to the level so they are destroyed along with it.
                 bullet.transform.parent = transform;

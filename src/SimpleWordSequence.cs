@@ -130,7 +130,7 @@ public class SimpleWordSequence : MainGameScript
 
                 // The clicked bush's current child name, in lower case, is compared with the
                 // mushroom's child name.
-                BushesLetterString = CurrentSequence.CurrentChild.name.ToString().ToLower();
+                BushesLetterString = CurrentSequence.CurrentChild.name.ToLower();
                 BusheSequence = CurrentSequence;
                 sManager.Play(clickFXClip);
                 BusheSelected = true;
@@ -156,7 +156,7 @@ public class SimpleWordSequence : MainGameScript
                 // IndexOf gives -1 for a sequence not in MushRooms, which would throw on the line
                 // below.
                 int index = System.Array.IndexOf(MushRooms, target);
-                MushRoomString = MushRooms[index].CurrentChild.name.ToString().ToLower();               
+                MushRoomString = MushRooms[index].CurrentChild.name.ToLower();               
                 MushRoomTransform(index);
                 sManager.Play(clickFXClip);
                 MushRoomsSelected = true;

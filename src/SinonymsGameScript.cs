@@ -178,7 +178,7 @@ public class SinonymsGameScript : MainGameScript {
             if (lastTargetIndex == indexx) {
                 sManager.Play(clickFXClip);
                 Debug.Log("Entered");
-                target.transform.GetComponent<SpriteRenderer>().DOFade(1, 0.2f);
+                target.GetComponent<SpriteRenderer>().DOFade(1, 0.2f);
 
                 firstIndex = 0;
                 secondIndex = 0;
@@ -195,7 +195,7 @@ public class SinonymsGameScript : MainGameScript {
                 good = true;
 
                 if (index < 2) {
-                    target.transform.GetComponent<SpriteRenderer>().DOFade(.8f, .2f);
+                    target.GetComponent<SpriteRenderer>().DOFade(.8f, .2f);
                     firstIndex = (int)Products[indexx].GetComponentInChildren<ObjectSequence>().CurrentChildIndex;
                     firsTargetIndex = indexx;
                 } else {
@@ -210,15 +210,15 @@ public class SinonymsGameScript : MainGameScript {
                         canClick = false;
                         Debug.Log("Good!");
 
-                        Products[indexx].transform.GetChild(0).transform.DOScale(0, 0.1f);
-                        Products[firsTargetIndex].transform.GetChild(0).transform.DOScale(0, 0.1f);
+                        Products[indexx].transform.GetChild(0).DOScale(0, 0.1f);
+                        Products[firsTargetIndex].transform.GetChild(0).DOScale(0, 0.1f);
 
                         // Clicks stay blocked until RessetHead re-enables them after the salad
                         // animation finishes.
-                        Products[firsTargetIndex].gameObject.transform.DOMove(Products[secondTargetIndex].transform.position, 0.5f).OnComplete(() => {
+                        Products[firsTargetIndex].transform.DOMove(Products[secondTargetIndex].transform.position, 0.5f).OnComplete(() => {
                             Instantiate(StarsFX, Products[firsTargetIndex].transform.position, Quaternion.identity);
                             sManager.Play(goodFXClip);
-                            GameObject saladd = (GameObject)Instantiate(Saladd, Products[firsTargetIndex].transform.position, Quaternion.identity);
+                            GameObject saladd = Instantiate(Saladd, Products[firsTargetIndex].transform.position, Quaternion.identity);
                             Products[firsTargetIndex].transform.DOScale(0, 0);
                             Products[secondTargetIndex].transform.DOScale(0, 0);
                             saladd.transform.DOMove(HipoHeadPosition.transform.position, 0.5f).OnComplete(() => {
@@ -294,7 +294,7 @@ public class SinonymsGameScript : MainGameScript {
             Products[i].GetComponent<SpriteRenderer>().DOFade(1, 0);
             Products[i].GetComponent<PolygonCollider2D>().enabled = true;
 
-            Products[i].transform.GetChild(0).transform.DOScale(1, 0.1f);
+            Products[i].transform.GetChild(0).DOScale(1, 0.1f);
         }
 
         GoodIndexes.Clear();

@@ -133,12 +133,12 @@ public class SnailWordGame : MainGameScript
                 
                 // Only children carrying SnailIndex are blanks to fill; the rest still get their
                 // visual variant set below.
-                if (Sentences[i].CurrentChild.transform.GetChild(j).transform.GetComponent<SnailIndex>() != null)
+                if (Sentences[i].CurrentChild.transform.GetChild(j).GetComponent<SnailIndex>() != null)
                 {
                     EmptySnails.Add(Sentences[i].CurrentChild.transform.GetChild(j).gameObject);
                     
                 }
-                Sentences[i].CurrentChild.transform.GetChild(j).transform.GetChild(0).GetComponent<ObjectSequence>().setCurrentChildIndex(snailIndex);
+                Sentences[i].CurrentChild.transform.GetChild(j).GetChild(0).GetComponent<ObjectSequence>().setCurrentChildIndex(snailIndex);
 
             }
             
@@ -215,15 +215,15 @@ public class SnailWordGame : MainGameScript
     {
         SnailIndex compareSimbol = Snail.GetComponent<SnailIndex>();
         SnailIndex buttonSimbol = Buttons[targetIndex].GetComponent<SnailIndex>();
-        string simbolString = compareSimbol.simbol.ToString() ;
-        string buttonString = buttonSimbol.simbol.ToString();
+        string simbolString = compareSimbol.simbol;
+        string buttonString = buttonSimbol.simbol;
         if (simbolString.Equals(buttonString))
         {
             Debug.Log("GOOD!");
 
             // The spot's grandparent carries SentenceIndex; index 0 counts toward the upper
             // sentence, anything else toward the lower.
-            SentenceIndex sentenceIndex = Snail.transform.parent.transform.parent.GetComponent<SentenceIndex>();
+            SentenceIndex sentenceIndex = Snail.transform.parent.parent.GetComponent<SentenceIndex>();
 
             if (sentenceIndex.index == 0)
             {

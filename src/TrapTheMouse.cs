@@ -326,16 +326,16 @@ public class TrapTheMouse : MonoBehaviour{
 	}
 	
 	private void RotateMouse(Vector3 newRotation){
-		Vector3 vectorToTarget = newRotation- mouse.transform.position;
+		Vector3 vectorToTarget = newRotation- mouse.position;
 		// Atan2 gives the angle from the x axis; subtracting 90 turns the sprite, which faces up,
 		// toward the target.
 		float angle = Mathf.Atan2(vectorToTarget.y, vectorToTarget.x)*Mathf.Rad2Deg-90;
 		Quaternion q = Quaternion.AngleAxis(angle,Vector3.forward);
-		mouse.transform.rotation = q;
+		mouse.rotation = q;
 	}
 	
 	IEnumerator MouseEscaped(int dir){
-		mouse.transform.rotation = Quaternion.identity;
+		mouse.rotation = Quaternion.identity;
 		mouseAnimator.enabled = true;
 		 if(DoSound != null) DoSound(0);
 		mouseAnimator.Play("happy",0);
@@ -346,23 +346,23 @@ public class TrapTheMouse : MonoBehaviour{
 		mouse.parent = null;
 		Vector3 endPos;
 		switch(dir){
-			case 0:{endPos = new Vector3(mouse.transform.position.x,mouse.transform.position.y+3f,0f);}break;
-			case 1:{endPos = new Vector3(mouse.transform.position.x+3f,mouse.transform.position.y,0f);}break;
-			case 2:{endPos = new Vector3(mouse.transform.position.x,mouse.transform.position.y-3f,0f);}break;
-			case 3:{endPos = new Vector3(mouse.transform.position.x-3f,mouse.transform.position.y,0f);}break;
-			default:	endPos = new Vector3(mouse.transform.position.x,mouse.transform.position.y+3f,0f);break;
+			case 0:{endPos = new Vector3(mouse.position.x,mouse.position.y+3f,0f);}break;
+			case 1:{endPos = new Vector3(mouse.position.x+3f,mouse.position.y,0f);}break;
+			case 2:{endPos = new Vector3(mouse.position.x,mouse.position.y-3f,0f);}break;
+			case 3:{endPos = new Vector3(mouse.position.x-3f,mouse.position.y,0f);}break;
+			default:	endPos = new Vector3(mouse.position.x,mouse.position.y+3f,0f);break;
 		}
 		RotateMouse(endPos);
 		mouse.DOMove(endPos,mouseMoveSpeed).SetEase(Ease.Linear).OnComplete(EndGameBad);
 	}
 	private void MouseTrapped(){
-		mouse.transform.rotation = Quaternion.identity;
+		mouse.rotation = Quaternion.identity;
 		mouseAnimator.enabled = true;
 		mouseAnimator.Play("trapped",0);
 		Debug.Log("MOUSE TRAPPED");
 		
 		if(DoSound != null) DoSound(1);
-		ParticleSystemCleaner pc = Instantiate(goodEffectPrefab, mouse.transform.position, Quaternion.identity);
+		ParticleSystemCleaner pc = Instantiate(goodEffectPrefab, mouse.position, Quaternion.identity);
 		// The level reports success only after the particle effect ends, so the effect plays out
 		// in full.
 		pc.ParticleSystemDone+=EndGameGood;

@@ -64,7 +64,7 @@ public class VestorMainGameScript : MainGameScript
             // the second loop fail, so every entry in Grounds must have it active.
             if (Grounds[i].transform.GetChild(2).gameObject.activeSelf)
             {
-                GroundSequence[i] = Grounds[i].transform.GetChild(2).transform.GetChild(0).GetComponent<ObjectSequence>();
+                GroundSequence[i] = Grounds[i].transform.GetChild(2).GetChild(0).GetComponent<ObjectSequence>();
             }
         }
 
@@ -98,7 +98,7 @@ public class VestorMainGameScript : MainGameScript
         // A platform whose parent name contains "first" is the starting one and is never rated.
         // CollidedGrounds stops a second trigger from scoring again before Destroy takes effect.
         if (other.transform.parent.name.Contains("first") || CollidedGrounds.Contains(other.gameObject)) return;
-        ObjectSequence CurrentSequence = other.transform.parent.transform.GetChild(2).transform.GetChild(0).GetComponent<ObjectSequence>();
+        ObjectSequence CurrentSequence = other.transform.parent.GetChild(2).GetChild(0).GetComponent<ObjectSequence>();
         if (CurrentSequence.CurrentChild.name.Contains("good"))
         {
             Debug.Log("Good!");

@@ -162,7 +162,7 @@ public class WordSubStringGame : MainGameScript
         canClick = true;      
          // Random.Range with ints excludes the upper bound, so any entry of LacatLetters can be drawn.
          lacatIndex = Random.Range(0, LacatLetters.Count);
-         lacatString = LacatLetters[lacatIndex].ToString();
+         lacatString = LacatLetters[lacatIndex];
                 // The TypeSequence child order is chi, ghe, che, ghi at indices 0 to 3.
                 if(lacatString == "ghe")
                 {

@@ -186,7 +186,7 @@ public class WordsAndMusicalNotesGame : MainGameScript
                     // is clickable and checked on its own.
                     for (int j = 0; j < 2; j++)
                     {
-                        Words[i].CurrentChild.transform.GetChild(j).transform.GetChild(1).gameObject.GetOrAddComponent<MouseEventSystem>().MouseEvent += MultipliWordClicked;
+                        Words[i].CurrentChild.transform.GetChild(j).GetChild(1).gameObject.GetOrAddComponent<MouseEventSystem>().MouseEvent += MultipliWordClicked;
                     }
                 }
             }
@@ -257,7 +257,7 @@ public class WordsAndMusicalNotesGame : MainGameScript
             {
                 CorrectedIndex++;
                 Debug.Log("Good!");
-                lastWordTarget.transform.parent.transform.GetChild(0).transform.DOScale(1f, 0.3f).SetDelay(0.3f);
+                lastWordTarget.transform.parent.GetChild(0).DOScale(1f, 0.3f).SetDelay(0.3f);
 
                 MyLetter.GetComponent<BoxCollider2D>().enabled = false;
                 sManager.Play(goodFXClip);
@@ -265,7 +265,7 @@ public class WordsAndMusicalNotesGame : MainGameScript
 
                 // Hides the gap cover (child 0 of the gap's parent) and fades in the revealed
                 // letter.
-                MyLetter.transform.parent.transform.GetChild(0).gameObject.SetActive(false);
+                MyLetter.transform.parent.GetChild(0).gameObject.SetActive(false);
                 temp.CurrentChild.GetComponent<SpriteRenderer>().DOFade(1, 0.2f);
                 Buttons[btnIndex].transform.DOScale(1f, 0.2f).SetEase(Ease.OutBack).SetDelay(0.3f);
                 MyLetter.GetComponent<BoxCollider2D>().enabled = false;
@@ -279,9 +279,9 @@ public class WordsAndMusicalNotesGame : MainGameScript
             else
             {
                 canClick = true;
-                Buttons[btnIndex].transform.DOScale(1f, 0.2f).SetEase(Ease.OutBack).SetDelay(0.3f); ;
+                Buttons[btnIndex].transform.DOScale(1f, 0.2f).SetEase(Ease.OutBack).SetDelay(0.3f);
                 Debug.Log("Bad");
-                lastWordTarget.transform.parent.transform.GetChild(0).transform.DOScale(1f, 0.3f).SetDelay(0.3f);
+                lastWordTarget.transform.parent.GetChild(0).DOScale(1f, 0.3f).SetDelay(0.3f);
                 sManager.Play(badFXClip);
                 // Returns on the last life, so the selections are not cleared after die(0).
                 if (lifeHud.decreaseLifes() <= 0)
@@ -314,7 +314,7 @@ public class WordsAndMusicalNotesGame : MainGameScript
                 // This disables the slot that was last picked in round 0, because round 2 clicks
                 // never update targetIndex.
                 MissingLetterSequence[targetIndex].GetComponent<BoxCollider2D>().enabled = false;
-                Buttons[btnIndex].transform.DOScale(1f, 0.2f).SetEase(Ease.OutBack).SetDelay(0.3f); ;
+                Buttons[btnIndex].transform.DOScale(1f, 0.2f).SetEase(Ease.OutBack).SetDelay(0.3f);
                 wordSelected = false;
                 btnSelected = false;
                 Invoke("DoEndGame", 1f);
@@ -323,7 +323,7 @@ public class WordsAndMusicalNotesGame : MainGameScript
             else
             {
                 canClick = true;
-                Buttons[btnIndex].transform.DOScale(1f, 0.2f).SetEase(Ease.OutBack).SetDelay(0.3f); ;
+                Buttons[btnIndex].transform.DOScale(1f, 0.2f).SetEase(Ease.OutBack).SetDelay(0.3f);
                 wordSelected = false;
                 btnSelected = false;
                 Debug.Log("Bad!");
@@ -421,7 +421,7 @@ public class WordsAndMusicalNotesGame : MainGameScript
             MissingLetterSequence[targetIndex].transform.GetChild(0).gameObject.SetActive(false);
             rightMatchTemp.transform.DOScale(1f, 0.2f).SetEase(Ease.OutBounce);
             MissingLetterSequence[targetIndex].GetComponent<BoxCollider2D>().enabled = false;
-            Buttons[btnIndex].transform.DOScale(1f, 0.2f).SetEase(Ease.OutBack).SetDelay(0.3f); ;
+            Buttons[btnIndex].transform.DOScale(1f, 0.2f).SetEase(Ease.OutBack).SetDelay(0.3f);
             btnSelected = false;
             wordSelected = false;
             lastTarget.transform.DOScale(1f, 0.3f).SetDelay(0.3f);
@@ -447,7 +447,7 @@ public class WordsAndMusicalNotesGame : MainGameScript
         {
             btnSelected = false;
             wordSelected = false;
-            Buttons[btnIndex].transform.DOScale(1f, 0.2f).SetEase(Ease.OutBack).SetDelay(0.3f); ;
+            Buttons[btnIndex].transform.DOScale(1f, 0.2f).SetEase(Ease.OutBack).SetDelay(0.3f);
             Debug.Log("Bad!");
             lastTarget.transform.DOScale(1f, 0.3f).SetDelay(0.3f);
             sManager.Play(badFXClip);
@@ -506,7 +506,7 @@ public class WordsAndMusicalNotesGame : MainGameScript
     {
         // Scales child 0 of the gap's parent rather than the gap itself, so the whole word grows
         // when either gap is picked.
-        target.transform.parent.transform.GetChild(0).transform.DOScale(1.05f, 0.3f);
+        target.transform.parent.GetChild(0).DOScale(1.05f, 0.3f);
         if(HasFirstClick == true)
         {
             lastWordTarget = target;
@@ -514,7 +514,7 @@ public class WordsAndMusicalNotesGame : MainGameScript
         }
         if(target != lastWordTarget)
         {
-            lastWordTarget.transform.parent.transform.GetChild(0).transform.DOScale(1f, 0.3f);
+            lastWordTarget.transform.parent.GetChild(0).DOScale(1f, 0.3f);
         }
         lastWordTarget = target;
     }
