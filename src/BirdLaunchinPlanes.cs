@@ -266,17 +266,15 @@ public class BirdLaunchinPlanes : MainGameScript
 	/// </summary>
 	/// <returns><c>true</c>, if end game bad was checked, <c>false</c> otherwise.</returns>
 	private bool CheckEndGameBad() {
-		bool tmpBool = false;
 		foreach (var plane in staticPlanesList) {
 			if(plane == null) continue;
 			// The game is lost once any plane reaches x = -4.5 or further left.
 			if(plane.transform.position.x <= -4.5f) {
-				tmpBool = true;
-				break;
+				return true;
 			}	
 		}
 
-		return tmpBool;
+		return false;
 	}
 
 	/// <summary>
@@ -413,7 +411,7 @@ public class BirdLaunchinPlanes : MainGameScript
 				isEnd = true;
 				canClick = false;
 				sManager.Play(goodFXClip);
-				progressBarFill.localScale = new Vector3(1,1,1);
+				progressBarFill.localScale = Vector3.one;
 				var effect = Instantiate(goodEffectPrefab, Vector3.zero, Quaternion.identity);
 				effect.ParticleSystemDone  += GoodEffectDone;
 				return;	

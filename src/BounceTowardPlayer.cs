@@ -16,7 +16,7 @@ public class BounceTowardPlayer : MonoBehaviour {
     void Start () {
         // The screen corners are turned into world space once at start, so a later camera move or
         // resize is not picked up.
-        bottomLeft = Camera.main.ScreenToWorldPoint(new Vector2(0,0));
+        bottomLeft = Camera.main.ScreenToWorldPoint(Vector2.zero);
 
         topRight = Camera.main.ScreenToWorldPoint(new Vector2(Screen.width, Screen.height));
         

@@ -318,7 +318,6 @@ public class LeavesAndWordsGame : MainGameScript {
 
         if (letterIndex == TargetIndex) {
             Debug.Log("Good!");
-            bonga = null;
             Instantiate(StarsFX, ThisTarget.transform.position, Quaternion.identity);
             ThisTarget.GetComponent<PolygonCollider2D>().enabled = false;
             idx++;

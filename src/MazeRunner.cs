@@ -238,8 +238,7 @@ public class MazeRunner : MonoBehaviour
         // Minus 90 because the sprite faces up while Atan2 measures from the x axis; a target
         // straight up gives 90 - 90 = 0.
         float angle = Mathf.Atan2(diff.y, diff.x) * Mathf.Rad2Deg - 90;
-        Quaternion rot = Quaternion.AngleAxis(angle, Vector3.forward);
-        rockarel.rotation = rot;
+        rockarel.rotation = Quaternion.AngleAxis(angle, Vector3.forward);
     }
 
     private void GoodEffectDone(ParticleSystemEvent target)

@@ -88,13 +88,11 @@ public class MisingLetterGameMainScript : MainGameScript {
 	
 	void BuildGoodGame(){
 		usedLetter.Clear();
-		Letter chosenLetter = new Letter ();
 		for (int i = 0; i < Couch.Length; i++) {
 			couchIndex = CouchNameRandom.getRandom();
 			Couch [i].setCurrentChildIndex (couchIndex);
-			MisingLetterScript o = Couch [i].CurrentChild.GetComponent<MisingLetterScript>();
-			string word = o.Letter;
-			chosenLetter = new Letter() { letter = word };
+			MisingLetterScript missingLetter = Couch [i].CurrentChild.GetComponent<MisingLetterScript>();
+			Letter chosenLetter = new Letter() { letter = missingLetter.Letter };
 			UsedNames.Add (couchIndex);
 			usedLetter.Add(chosenLetter);
 			// The first child of the chosen word is the clickable gap; its parent must carry
@@ -150,8 +148,6 @@ public class MisingLetterGameMainScript : MainGameScript {
 	private void CheckForGoodAnswer(int upTargetIndex, int downTargetIndex){
 		lastTargetIndex = 0;
 		lastDownTargetIndex = 0;
-		lastDownTargetIndex = lastTargetIndex;
-		lastTargetIndex = lastDownTargetIndex;
 		// Clicks stay off until ReturnHead runs; after a wrong match canClick comes back through
 		// TangleHitTheHead, when the flying letter reaches the head.
 		canClick = false;

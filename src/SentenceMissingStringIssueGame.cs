@@ -267,8 +267,7 @@ public class SentenceMissingStringIssueGame : MainGameScript {
 	/// </summary>
 	/// <param name="targetIndex">Target index.</param>
 	private void ButtonsTransform(int targetIndex) {
-		var scale = 1.1f;
-		BtnSequence[targetIndex].transform.parent.DOScale(scale,0.3f);
+		BtnSequence[targetIndex].transform.parent.DOScale(1.1f,0.3f);
 		// Returns the previously chosen button to normal size, so at most one button stays
 		// enlarged.
 		if(targetIndex != lastTargetIndex) {

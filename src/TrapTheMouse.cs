@@ -104,12 +104,10 @@ public class TrapTheMouse : MonoBehaviour{
 	/// its position.
 	/// </summary>
 	private bool IsMouseTrapped2(){
-		bool result = true;
 		List<ObjectSequence> usedCells = new List<ObjectSequence>();
 		int exitCount = 0;
 		CheckMouseTrapped(grid[mouseX][mouseY],usedCells,ref exitCount);
-		result = exitCount == 0;
-		return result;
+		return exitCount == 0;
 	}
 	/// <summary>
 	/// Depth-first flood fill over open neighbours; usedCells keeps each cell from being visited
@@ -312,7 +310,7 @@ public class TrapTheMouse : MonoBehaviour{
 		RotateMouse(grid[newX][newY].transform.position);
 		mouseAnimator.enabled = true;
 		mouseAnimator.Play("move",0);
-		mouse.DOLocalMove(new Vector3(0f,0f,0f),mouseMoveSpeed).SetEase(Ease.Linear).OnComplete(()=>
+		mouse.DOLocalMove(Vector3.zero,mouseMoveSpeed).SetEase(Ease.Linear).OnComplete(()=>
 		{
 			mouseAnimator.enabled = false;
 			// Reaching an edge ends the level right after the move; canClick is then left false.
@@ -330,8 +328,7 @@ public class TrapTheMouse : MonoBehaviour{
 		// Atan2 gives the angle from the x axis; subtracting 90 turns the sprite, which faces up,
 		// toward the target.
 		float angle = Mathf.Atan2(vectorToTarget.y, vectorToTarget.x)*Mathf.Rad2Deg-90;
-		Quaternion q = Quaternion.AngleAxis(angle,Vector3.forward);
-		mouse.rotation = q;
+		mouse.rotation = Quaternion.AngleAxis(angle,Vector3.forward);
 	}
 	
 	IEnumerator MouseEscaped(int dir){

@@ -127,8 +127,7 @@ public class WordsAndMusicalNotesGame : MainGameScript
             {
                 // Picks one of the two single-gap pools at random for each word, so a round can
                 // mix words from both index ranges.
-                int swing = 0;
-                swing = SwingRandom.getRandom();
+                int swing = SwingRandom.getRandom();
 
                 if (swing == 0)
                 {
@@ -159,8 +158,7 @@ public class WordsAndMusicalNotesGame : MainGameScript
             // below.
             for (int i = 0; i < 2; i++)
             {
-                int tem = WordsRandom.getRandom();
-                ThisWordIndex.Add(tem);
+                ThisWordIndex.Add(WordsRandom.getRandom());
             }
             for (int i = 0; i < Words.Length; i++)
             {
@@ -245,7 +243,6 @@ public class WordsAndMusicalNotesGame : MainGameScript
         // Blocks further clicks while the answer is resolved. A correct answer keeps them blocked
         // until DoEndGame runs a second later.
         canClick = false;
-        int index = btnIndex;
         if (MultipliWordSelected)
         {
             // For a two-gap word the clicked gap itself carries the answer. Its current child
@@ -253,7 +250,7 @@ public class WordsAndMusicalNotesGame : MainGameScript
             ObjectSequence temp = MyLetter.GetComponent<ObjectSequence>();
             int rightMatch = (int)temp.CurrentChildIndex;
 
-            if (index == rightMatch)
+            if (btnIndex == rightMatch)
             {
                 CorrectedIndex++;
                 Debug.Log("Good!");
@@ -299,7 +296,7 @@ public class WordsAndMusicalNotesGame : MainGameScript
             ObjectSequence rightMatchTemp = MyLetter.transform.GetChild(1).GetComponent<ObjectSequence>();
             int rightMatch = (int)rightMatchTemp.CurrentChildIndex;
 
-            if (index == rightMatch)
+            if (btnIndex == rightMatch)
             {
                 CorrectedIndex ++;
                 Debug.Log("Good!");
@@ -405,12 +402,11 @@ public class WordsAndMusicalNotesGame : MainGameScript
     /// </summary>
     void DoFirstLevelCheck()
     {
-        int index = btnIndex;
         ObjectSequence rightMatchTemp = MissingLetterSequence[targetIndex].transform.GetChild(1).GetComponent<ObjectSequence>();
 
         int rightMatch = (int)rightMatchTemp.CurrentChildIndex;
 
-        if (index == rightMatch)
+        if (btnIndex == rightMatch)
         {
             CorrectedIndex ++;
             Debug.Log("Good!");
