@@ -33,12 +33,12 @@ public class BuildWordPairs : MainGameScript
 
     public bool canClick;
 
-    private Randomizer rndLetter;
+    private Randomizer rndPair;
 
     /// <summary>
-    /// Index of the current pair in words, wordParts and sounds, not of a clicked letter.
+    /// Index of the current pair in words, wordParts and sounds.
     /// </summary>
-    private int letterClickedIndex;
+    private int pairIndex;
     private List<GameObject> firstWordLetters;
     private List<GameObject> secondWordLetters;
 
@@ -89,7 +89,7 @@ public class BuildWordPairs : MainGameScript
         eraser.GetOrAddComponent<MouseEventSystem>().MouseEvent += this.EraserClicked;
 
         // Shares one index for words, wordParts and sounds, so these arrays must line up.
-        rndLetter = new Randomizer(words, true);
+        rndPair = new Randomizer(words, true);
         PutQ();	
 	}
 
@@ -104,7 +104,7 @@ public class BuildWordPairs : MainGameScript
     IEnumerator SaySound()
     {
         this.canPlaySound = false;
-        this.playingSound = this.sManager.Play(soundFXClips[letterClickedIndex]);
+        this.playingSound = this.sManager.Play(soundFXClips[pairIndex]);
         // Relisten is blocked until the clip finishes, so the sound cannot overlap itself.
         yield return new WaitForSeconds(playingSound.Length);
         this.canPlaySound = true;
@@ -217,7 +217,7 @@ public class BuildWordPairs : MainGameScript
                 else
                 {
                     Debug.Log("WORD MATCH DONE, LOAD NEXT WORDS");
-                    words[letterClickedIndex].SetActive(false);
+                    words[pairIndex].SetActive(false);
 
                     this.PutQ();
                 }
@@ -244,7 +244,7 @@ public class BuildWordPairs : MainGameScript
         string formedWord = string.Empty;
         // Pair names are "first-second"; names without a hyphen throw when the second word is
         // checked.
-        string[] wordSplit = words[letterClickedIndex].name.Split('-');
+        string[] wordSplit = words[pairIndex].name.Split('-');
         string wordToBeComposed = string.Empty;
         List<GameObject> wordLetters;
 
@@ -301,11 +301,11 @@ public class BuildWordPairs : MainGameScript
         this.okButtons[1].SetActive(false);
 
         // Passes false so a pair can repeat across questions, unlike the syllable game.
-        letterClickedIndex = rndLetter.getRandom(false);
-        words[letterClickedIndex].SetActive(true);
+        pairIndex = rndPair.getRandom(false);
+        words[pairIndex].SetActive(true);
 
         firstWordLetters = new List<GameObject>();
-        foreach (Transform child in wordParts[letterClickedIndex][0].transform)
+        foreach (Transform child in wordParts[pairIndex][0].transform)
         {
             firstWordLetters.Add(child.gameObject);
             // A pair asked again starts with its slots and letters hidden.
@@ -314,7 +314,7 @@ public class BuildWordPairs : MainGameScript
         }
 
         secondWordLetters = new List<GameObject>();
-        foreach (Transform child in wordParts[letterClickedIndex][1].transform)
+        foreach (Transform child in wordParts[pairIndex][1].transform)
         {
             secondWordLetters.Add(child.gameObject);
             child.gameObject.SetActive(false);
@@ -325,11 +325,11 @@ public class BuildWordPairs : MainGameScript
 
         firstWordLetters[letterAskedIndex].SetActive(true);
 
-        Debug.Log("Words asked: " + words[letterClickedIndex].name);
+        Debug.Log("Words asked: " + words[pairIndex].name);
 
         StartCoroutine(SaySound());
 
-        // Set after SaySound starts, which is fine as the coroutine only reads letterClickedIndex.
+        // Set after SaySound starts, which is fine as the coroutine only reads pairIndex.
         isFirstWordActive = true;
 
         this.canOkButtonsClick = true;

@@ -53,13 +53,13 @@ public class CatGameScript : MainGameScript {
 
         Ball = Level.CurrentChild.transform.GetChild(0).gameObject;
         // Each level has its own ball, the first child of that level, which gets its own handler.
-        Ball.GetOrAddComponent<ColliderEventSystem>().ColliderEntered += BallTriggerEntered;
+        Ball.GetOrAddComponent<ColliderEventSystem>().ColliderEntered += BallColliderEntered;
 
         BlackScreen.GetComponent<SpriteRenderer>().DOFade(0.0f, 0.2f).SetDelay(0.5f);
         canClick = true;
     }
 
-    private void BallTriggerEntered(ColliderEventSystem eventTarget, Collider2D other){
+    private void BallColliderEntered(ColliderEventSystem eventTarget, Collider2D other){
         if(isEnd){
             return;
         }

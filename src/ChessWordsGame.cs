@@ -116,7 +116,7 @@ public class ChessWordsGame : MainGameScript
                 Index ind = new Index();
                 ind.index = WordIndex;
 
-                if (!IsEven(WordIndex) && !usedIndexes.Contains(ind))
+                if (!IsOdd(WordIndex) && !usedIndexes.Contains(ind))
                 {
                     break;
                 }
@@ -138,7 +138,7 @@ public class ChessWordsGame : MainGameScript
         // left one.
         do
         {
-            SetLeftWords();
+            SetRightWords();
         } while (IsLiniear());
 
         for (int i = 0; i < LeftChessPieces.Length; i++)
@@ -161,7 +161,7 @@ public class ChessWordsGame : MainGameScript
         StartCoroutine(DisplayWords());
     }
 
-    void SetLeftWords()
+    void SetRightWords()
     {
         LeftIndexes.Clear();
         for (int i = 0; i < RightWordsSequence.Length; i++)
@@ -198,9 +198,9 @@ public class ChessWordsGame : MainGameScript
     }
 
     /// <summary>
-    /// Gives true for odd values. DoStart therefore keeps only even indexes.
+    /// Gives true for odd values. DoStart keeps only even indexes.
     /// </summary>
-    public static bool IsEven(int value)
+    public static bool IsOdd(int value)
     {
         return !(value % 2 == 0);
     }

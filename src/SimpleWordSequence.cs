@@ -24,7 +24,7 @@ public class SimpleWordSequence : MainGameScript
     private string MushRoomString;
     private string BushesLetterString;
     private ObjectSequence BusheSequence;
-    private Randomizer GetWordRandom;
+    private Randomizer WordRandom;
     private int WordIndex;
     private bool MushRoomsSelected;
     private bool BusheSelected;
@@ -59,7 +59,7 @@ public class SimpleWordSequence : MainGameScript
         }
 
         // Bush letter indexes 0..28 inclusive, so LetterBushes needs at least 29 children.
-        GetWordRandom = new Randomizer(0, 28, true);
+        WordRandom = new Randomizer(0, 28, true);
         DoStart();
     }
 
@@ -77,14 +77,14 @@ public class SimpleWordSequence : MainGameScript
             ObjectSequence bushSequence = Instantiate(LetterBushes, Positions[i].position, Quaternion.identity);
             do
             {
-                WordIndex = GetWordRandom.getRandom(false);
+                WordIndex = WordRandom.getRandom(false);
             } while (UsedWords.Contains(WordIndex));
             UsedWords.Add(WordIndex);
             bushSequence.setCurrentChildIndex(WordIndex);
-            WordLetter l = bushSequence.CurrentChild.GetComponent<WordLetter>();
-            Letters.Add(l.Letter);
-            PolygonCollider2D c = bushSequence.CurrentChild.transform.GetComponentInChildren<PolygonCollider2D>();
-            c.gameObject.GetOrAddComponent<MouseEventSystem>().MouseEvent += DoBushesClick;
+            WordLetter wordLetter = bushSequence.CurrentChild.GetComponent<WordLetter>();
+            Letters.Add(wordLetter.Letter);
+            PolygonCollider2D bushCollider = bushSequence.CurrentChild.transform.GetComponentInChildren<PolygonCollider2D>();
+            bushCollider.gameObject.GetOrAddComponent<MouseEventSystem>().MouseEvent += DoBushesClick;
             ActivedBushes.Add(bushSequence.gameObject);
         }
         canClick = true;
@@ -92,9 +92,9 @@ public class SimpleWordSequence : MainGameScript
         // ActivedBushes; DoStart does not clear the list.
         if (AreTheSame(Letters))
         {
-            foreach (GameObject o in ActivedBushes)
+            foreach (GameObject bush in ActivedBushes)
             {
-                Destroy(o);
+                Destroy(bush);
             }
             DoStart();
         }       
@@ -136,7 +136,7 @@ public class SimpleWordSequence : MainGameScript
                 BusheSelected = true;
                 if (MushRoomsSelected)
                 {
-                    DoGoodAnswer();
+                    CheckAnswer();
                 }
             }
         }
@@ -162,7 +162,7 @@ public class SimpleWordSequence : MainGameScript
                 MushRoomsSelected = true;
                 if (BusheSelected)
                 {
-                    DoGoodAnswer();
+                    CheckAnswer();
                 }
             }
         }
@@ -182,9 +182,9 @@ public class SimpleWordSequence : MainGameScript
 
     /// <summary>
     /// Runs once both a mushroom and a bush are selected, whichever was clicked first, and then
-    /// clears both selections. Despite the name, it handles wrong pairs too.
+    /// clears both selections, for right and wrong pairs alike.
     /// </summary>
-    void DoGoodAnswer()
+    void CheckAnswer()
     {
         CheckLetterEquality();
         if (isEquals)
@@ -241,9 +241,9 @@ public class SimpleWordSequence : MainGameScript
     IEnumerator Resset()
     {
         yield return new WaitForSeconds(0.5f);      
-        foreach (GameObject s in ActivedBushes)
+        foreach (GameObject bush in ActivedBushes)
         {
-            Destroy(s);
+            Destroy(bush);
         }
         maxIndex = 0;
     }

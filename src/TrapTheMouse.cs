@@ -103,7 +103,7 @@ public class TrapTheMouse : MonoBehaviour{
 	/// The mouse counts as trapped only when no edge cell can be reached through open cells from
 	/// its position.
 	/// </summary>
-	private bool IsMouseTrapped2(){
+	private bool IsMouseCutOff(){
 		List<ObjectSequence> usedCells = new List<ObjectSequence>();
 		int exitCount = 0;
 		CheckMouseTrapped(grid[mouseX][mouseY],usedCells,ref exitCount);
@@ -122,9 +122,9 @@ public class TrapTheMouse : MonoBehaviour{
 		}
 		usedCells.Add(currentCell);
 		List<ObjectSequence> neighbours = currentCell.gameObject.GetComponent<CellController>().neighbours;
-		foreach(ObjectSequence o in neighbours){
-			if(!usedCells.Contains(o) && o.CurrentChildIndex >0){
-				CheckMouseTrapped(o,usedCells,ref exitCount);
+		foreach(ObjectSequence neighbour in neighbours){
+			if(!usedCells.Contains(neighbour) && neighbour.CurrentChildIndex >0){
+				CheckMouseTrapped(neighbour,usedCells,ref exitCount);
 			}
 		}
 	}
@@ -147,7 +147,7 @@ public class TrapTheMouse : MonoBehaviour{
 			StartCoroutine(MouseEscaped(mouseEscaped));
 			return;
 		}
-		if(IsMouseTrapped2()){
+		if(IsMouseCutOff()){
 			MouseTrapped();
 			return;
 		}
@@ -172,7 +172,7 @@ public class TrapTheMouse : MonoBehaviour{
 				}
 				else{
 					// Retrying with a new direction only ends if some direction has an open cell;
-					// IsMouseTrapped2 having found an open path only makes this likely.
+					// IsMouseCutOff having found an open path only makes this likely.
 					do{
 						mouseDirection = UnityEngine.Random.Range(0,4);
 					}
@@ -323,8 +323,8 @@ public class TrapTheMouse : MonoBehaviour{
 		});		
 	}
 	
-	private void RotateMouse(Vector3 newRotation){
-		Vector3 vectorToTarget = newRotation- mouse.position;
+	private void RotateMouse(Vector3 targetPosition){
+		Vector3 vectorToTarget = targetPosition- mouse.position;
 		// Atan2 gives the angle from the x axis; subtracting 90 turns the sprite, which faces up,
 		// toward the target.
 		float angle = Mathf.Atan2(vectorToTarget.y, vectorToTarget.x)*Mathf.Rad2Deg-90;
@@ -359,10 +359,10 @@ public class TrapTheMouse : MonoBehaviour{
 		Debug.Log("MOUSE TRAPPED");
 		
 		if(DoSound != null) DoSound(1);
-		ParticleSystemCleaner pc = Instantiate(goodEffectPrefab, mouse.position, Quaternion.identity);
+		ParticleSystemCleaner effect = Instantiate(goodEffectPrefab, mouse.position, Quaternion.identity);
 		// The level reports success only after the particle effect ends, so the effect plays out
 		// in full.
-		pc.ParticleSystemDone+=EndGameGood;
+		effect.ParticleSystemDone+=EndGameGood;
 	}
 	private void EndGameGood(ParticleSystemEvent target){
 		// TrapTheMouseLevelDone passes 1 for trapped and 0 for escaped; the level manager relies
