@@ -393,7 +393,7 @@ public class BirdLaunchinPlanes : MainGameScript
 		samePlanesAsLaunchedPlane.Add(plane);
 		samePlanesAsLaunchedPlane = GetSamePlanes (samePlanesAsLaunchedPlane, plane);
 		// The bar's current x scale is the running progress, from 0 to 1.
-		float lastInt = progressBarFill.localScale.x;
+		float progress = progressBarFill.localScale.x;
 		if (samePlanesAsLaunchedPlane.Count >= 3) {
 			sManager.Play(popFXClip);
 			foreach (var p in samePlanesAsLaunchedPlane) {
@@ -401,12 +401,12 @@ public class BirdLaunchinPlanes : MainGameScript
 					staticPlanesList.Remove(p);
 				Instantiate (poofEffectPrefab, p.transform.position, Quaternion.identity); //play poof effect
 				Destroy (p.gameObject);
-				lastInt += progressBarFillAmount;
+				progress += progressBarFillAmount;
 
 			}
 			// 0.99 allows for float rounding when summing steps. For example, fifty steps of 0.02
 			// can land just under 1.
-			if (lastInt >= 0.99f) { //show good effect
+			if (progress >= 0.99f) { //show good effect
 				CancelInvoke();
 				isEnd = true;
 				canClick = false;
@@ -416,7 +416,7 @@ public class BirdLaunchinPlanes : MainGameScript
 				effect.ParticleSystemDone  += GoodEffectDone;
 				return;	
 			}
-			progressBarFill.localScale =  new Vector3(lastInt,1,1);
+			progressBarFill.localScale =  new Vector3(progress,1,1);
 		} 
 
 		// A landed plane that did not pop can itself cross the loss line.

@@ -181,8 +181,8 @@ public class CatsSwinging : MainGameScript {
 
         // Child 3 of each brick is expected to hold the word sequence, whose current child holds
         // the variant sequence being compared.
-        ObjectSequence childIsLetterOrWord = brickToHide.transform.GetChild(3).gameObject.GetComponent<ObjectSequence>();
-        if(childIsLetterOrWord.CurrentChild.GetComponent<ObjectSequence>().CurrentChildIndex==goodLetterOrWordIndex){
+        ObjectSequence brickWord = brickToHide.transform.GetChild(3).gameObject.GetComponent<ObjectSequence>();
+        if(brickWord.CurrentChild.GetComponent<ObjectSequence>().CurrentChildIndex==goodLetterOrWordIndex){
             sManager.Play(goodFXClip);
             catSequences[0].setCurrentChildIndex(1);
             catSequences[1].setCurrentChildIndex(2);

@@ -76,25 +76,23 @@ public class HedgehogFindSylabes : MonoBehaviour {
                 return;
             }
 
-            int x = System.Array.IndexOf(cells, cell);
-
             if (DoSound != null) {
                 DoSound(2);
             }
 
-            if (cells[x].arrow == null) {
+            if (cell.arrow == null) {
                 GameObject arrow = Instantiate (arrowPrefab, target.transform.position, Quaternion.identity);
                 arrow.transform.parent = target.transform;
-                cells[x].arrow = arrow.transform;
+                cell.arrow = arrow.transform;
             } else {
-                cells[x].arrow.Rotate(new Vector3(0f, 0f, 90f));
+                cell.arrow.Rotate(new Vector3(0f, 0f, 90f));
 
                 // Euler angles are normalised to 0..360, so after four turns the value reads about 0
                 // or about 360; within a degree of either counts as a full turn.
-                if (cells[x].arrow.eulerAngles.z <= 1f || cells[x].arrow.eulerAngles.z >= 359f) {
-                    Destroy(cells[x].arrow.gameObject);
+                if (cell.arrow.eulerAngles.z <= 1f || cell.arrow.eulerAngles.z >= 359f) {
+                    Destroy(cell.arrow.gameObject);
 
-                    cells[x].arrow = null;
+                    cell.arrow = null;
                 }
             }
         }

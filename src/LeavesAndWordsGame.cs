@@ -28,7 +28,7 @@ public class LeavesAndWordsGame : MainGameScript {
 
     public ObjectSequence LetterSequence;
 
-    private Randomizer GetRandomWord;
+    private Randomizer WordRandom;
     private Randomizer ListRandom;
     private int WordIndex;
 
@@ -102,22 +102,22 @@ public class LeavesAndWordsGame : MainGameScript {
     void PutQ() {
         Resset();
 
-        int thisindex = ListRandom.getRandom();
+        int listIndex = ListRandom.getRandom();
 
         // At lvlIndex 4 or lower a word comes from either the m list or the n list; above that
         // only mixed words are used.
         if (lvlIndex <= 4) {
-            GetRandomWord = thisindex == 0 ? new Randomizer(0, M_Letters.Length - 1, true) :
+            WordRandom = listIndex == 0 ? new Randomizer(0, M_Letters.Length - 1, true) :
                 new Randomizer(0, N_Letters.Length - 1, true);
         } else {
-            GetRandomWord = new Randomizer(0, MN_Letters.Length - 1, true);
+            WordRandom = new Randomizer(0, MN_Letters.Length - 1, true);
         }
 
         // A word is never repeated in a session; once a list is used up this loop does not end.
         do {
-            WordIndex = GetRandomWord.getRandom();
+            WordIndex = WordRandom.getRandom();
             if (lvlIndex <= 4) {
-                Word = thisindex == 0 ? M_Letters[WordIndex].ToLower() : N_Letters[WordIndex].ToLower();
+                Word = listIndex == 0 ? M_Letters[WordIndex].ToLower() : N_Letters[WordIndex].ToLower();
 
             } else {
                 Word = MN_Letters[WordIndex].ToLower();
@@ -230,8 +230,8 @@ public class LeavesAndWordsGame : MainGameScript {
     }
 
     void Resset() {
-        foreach (GameObject gm in SpawnedLetters) {
-            Destroy(gm);
+        foreach (GameObject letter in SpawnedLetters) {
+            Destroy(letter);
         }
         Destroy(HiddenLetter);
     }
@@ -302,15 +302,15 @@ public class LeavesAndWordsGame : MainGameScript {
     /// The letter under the chosen leaf decides the right button: n needs 0, anything else needs 1.
     /// </summary>
     void Check() {
-        string bonga;
+        string letterName;
         GameObject hipoLetter;
         GameObject hipoLetterComplete = ThisTarget.CurrentChild.transform.GetChild(0).gameObject;
 
         hipoLetter = ThisTarget.CurrentChild.transform.GetChild(0).GetComponent<ObjectSequence>().CurrentChild.gameObject;
 
-        bonga = ThisTarget.CurrentChild.transform.GetChild(0).GetComponent<ObjectSequence>().CurrentChild.name.ToLower();
+        letterName = ThisTarget.CurrentChild.transform.GetChild(0).GetComponent<ObjectSequence>().CurrentChild.name.ToLower();
 
-        if (bonga == N) {
+        if (letterName == N) {
             letterIndex = 0;
         } else {
             letterIndex = 1;

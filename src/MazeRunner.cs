@@ -46,28 +46,28 @@ public class MazeRunner : MonoBehaviour
 
             for (int i = 0; i < samplePieces.Length; i++)
             {
-                int ran;
+                int pieceIndex;
                 do
                 {
                     // Random.Range with ints excludes the maximum, so only indices 1 to Length-2
                     // are chosen, never the first or last cell. Needs at least samplePieces.Length
                     // such cells or the loop never ends.
-                    ran = Random.Range(1, goodPieces.Length - 1);
-                } while (missingPieces.Contains(ran));
-                missingPieces.Add(ran);
+                    pieceIndex = Random.Range(1, goodPieces.Length - 1);
+                } while (missingPieces.Contains(pieceIndex));
+                missingPieces.Add(pieceIndex);
 
                 // Hiding the sprite marks the cell as empty; MissingPieceClicked and
                 // AllGoodPiecesFound both rely on this flag.
-                goodPieces[ran].CurrentChild.GetComponent<SpriteRenderer>().enabled = false;
+                goodPieces[pieceIndex].CurrentChild.GetComponent<SpriteRenderer>().enabled = false;
 
-                BoxCollider2D bColl = goodPieces[ran].gameObject.AddComponent<BoxCollider2D>();
+                BoxCollider2D bColl = goodPieces[pieceIndex].gameObject.AddComponent<BoxCollider2D>();
                 bColl.size = new Vector2(2.1f, 2.1f);
-                goodPieces[ran].gameObject.AddComponent<SequenceMouseEvent>().MouseEvent += this.MissingPieceClicked;
+                goodPieces[pieceIndex].gameObject.AddComponent<SequenceMouseEvent>().MouseEvent += this.MissingPieceClicked;
 
                 // Each sample shows exactly the sprite and rotation of one hidden cell, so the
                 // samples are the answers in shuffled cell order.
-                samplePieces[i].setCurrentChildIndex(goodPieces[ran].CurrentChildIndex);
-                samplePieces[i].CurrentChild.transform.rotation = goodPieces[ran].CurrentChild.transform.rotation;
+                samplePieces[i].setCurrentChildIndex(goodPieces[pieceIndex].CurrentChildIndex);
+                samplePieces[i].CurrentChild.transform.rotation = goodPieces[pieceIndex].CurrentChild.transform.rotation;
             }
 
             if(this.UpdateMissingPieces != null)
@@ -232,9 +232,9 @@ public class MazeRunner : MonoBehaviour
         Instantiate(this.goodEffectPrefab, Vector3.zero, Quaternion.identity).ParticleSystemDone += this.GoodEffectDone;
     }
 
-    void RotateRockarel(Vector3 newRotation)
+    void RotateRockarel(Vector3 targetPosition)
     {
-        Vector3 diff = newRotation - rockarel.position;
+        Vector3 diff = targetPosition - rockarel.position;
         // Minus 90 because the sprite faces up while Atan2 measures from the x axis; a target
         // straight up gives 90 - 90 = 0.
         float angle = Mathf.Atan2(diff.y, diff.x) * Mathf.Rad2Deg - 90;
@@ -257,7 +257,7 @@ public class MazeRunner : MonoBehaviour
 
     private bool AllGoodPiecesFound()
     {
-        bool canDone = true;
+        bool allFound = true;
         for (int i = 0; i < missingPieces.Count; i++)
         {
             MazeCellController mCC = goodPieces[missingPieces[i]].gameObject.GetComponent<MazeCellController>();
@@ -267,12 +267,12 @@ public class MazeRunner : MonoBehaviour
                 goodPieces[missingPieces[i]].transform.rotation != mCC.originalRotation ||
                 goodPieces[missingPieces[i]].CurrentChild.GetComponent<SpriteRenderer>().enabled == false)
             {
-                canDone = false;
+                allFound = false;
                 break;
             }
         }
 
-        return canDone;
+        return allFound;
     }
 
     private void PutQ()

@@ -66,10 +66,10 @@ public class MisingLetterGameMainScript : MainGameScript {
 		CouchNameRandom = new Randomizer (0, 8, true);
 		TanglesInitPositions = new Vector3[TanglesSequence.Length];
 		CouchTangles = new GameObject[Couch.Length];
-		foreach(ObjectSequence os in TanglesSequence){
+		foreach(ObjectSequence tangleSequence in TanglesSequence){
 			// Top letters are hooked up once, but couch gaps are rehooked on every DoStart because
 			// BuildGoodGame picks new children each round.
-			os.gameObject.GetOrAddComponent<SequenceMouseEvent>().MouseEvent += UpTangleClicked;
+			tangleSequence.gameObject.GetOrAddComponent<SequenceMouseEvent>().MouseEvent += UpTangleClicked;
 		}
 		for(int i=0;i<TanglesSequence.Length;i++){
 			TanglesInitPositions[i] = TanglesSequence[i].transform.position;
@@ -81,8 +81,8 @@ public class MisingLetterGameMainScript : MainGameScript {
 	void DoStart(){
 		UsedIndexes.Clear ();
 		BuildGoodGame ();
-		foreach(GameObject o in CouchTangles){
-			o.GetOrAddComponent<MouseEventSystem>().MouseEvent+= CouchTangleClicked;
+		foreach(GameObject couchTangle in CouchTangles){
+			couchTangle.GetOrAddComponent<MouseEventSystem>().MouseEvent+= CouchTangleClicked;
 		}
 	}
 	
@@ -151,8 +151,8 @@ public class MisingLetterGameMainScript : MainGameScript {
 		// Clicks stay off until ReturnHead runs; after a wrong match canClick comes back through
 		// TangleHitTheHead, when the flying letter reaches the head.
 		canClick = false;
-		MisingLetterScript ms = CouchTangles [downTargetIndex].transform.parent.GetComponent<MisingLetterScript>();
-		string downString = ms.Letter;
+		MisingLetterScript missingLetter = CouchTangles [downTargetIndex].transform.parent.GetComponent<MisingLetterScript>();
+		string downString = missingLetter.Letter;
 		// The top letter is matched by its current child's GameObject name, so those names must
 		// equal the Letter strings on the words.
 		string upString = TanglesSequence [upTargetIndex].CurrentChild.name;
@@ -167,14 +167,14 @@ public class MisingLetterGameMainScript : MainGameScript {
 				isEquals = false;
 			}
 			if(isEquals){
-				GameObject o = Instantiate(tangle, TanglesSequence[upTargetIndex].transform.position, Quaternion.identity);
-				o.GetComponent<ObjectSequence>().setCurrentChildIndex(TanglesSequence[upTargetIndex].CurrentChildIndex);
+				GameObject placedTangle = Instantiate(tangle, TanglesSequence[upTargetIndex].transform.position, Quaternion.identity);
+				placedTangle.GetComponent<ObjectSequence>().setCurrentChildIndex(TanglesSequence[upTargetIndex].CurrentChildIndex);
 				
 				Head.setCurrentChildIndex(1);
-				o.transform.DOMove (CouchTangles [downTargetIndex].transform.position, 0.1f).OnComplete(()=>
+				placedTangle.transform.DOMove (CouchTangles [downTargetIndex].transform.position, 0.1f).OnComplete(()=>
 				{
-					o.transform.parent = CouchTangles [downTargetIndex].transform.parent;
-					o.transform.DOScale (0.76f, 0.3f);
+					placedTangle.transform.parent = CouchTangles [downTargetIndex].transform.parent;
+					placedTangle.transform.DOScale (0.76f, 0.3f);
 					CouchTangles [downTargetIndex].SetActive (false);
 					// A round is complete once the number of correct placements reaches the number
 					// of couch words.

@@ -5,11 +5,11 @@ using DG.Tweening;
 /// Drives one note upward, shaking it, and removes it near the top of the screen.
 /// </summary>
 public class NotesDestroyer : MonoBehaviour {
-	private float x;
+	private float moveTime;
 
 	void Start () {
 		// Each note gets its own travel time of 5 to 8 seconds, so notes rise at different speeds.
-		x = Random.Range(5f,8f);
+		moveTime = Random.Range(5f,8f);
 		MoveThisNote();
 	}
 
@@ -17,8 +17,8 @@ public class NotesDestroyer : MonoBehaviour {
 	/// Moves the this note.
 	/// </summary>
 	private void MoveThisNote() {
-		transform.DOMoveY(7, x);
-		transform.DOShakeRotation(x,25,2,90f,true);
+		transform.DOMoveY(7, moveTime);
+		transform.DOShakeRotation(moveTime,25,2,90f,true);
 	}
 
 	/// <summary>

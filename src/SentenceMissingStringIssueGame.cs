@@ -130,8 +130,8 @@ public class SentenceMissingStringIssueGame : MainGameScript {
 		badFXClip = sManager.addSound(BadFX, "SFX");
 
 		// Buttons are wired once here; the sentence boxes are wired in DoStart.
-		foreach(ObjectSequence prefab in BtnSequence) {
-			prefab.gameObject.GetOrAddComponent<SequenceMouseEvent>().MouseEvent += ButtonHasClicked;
+		foreach(ObjectSequence button in BtnSequence) {
+			button.gameObject.GetOrAddComponent<SequenceMouseEvent>().MouseEvent += ButtonHasClicked;
 		}
 
 		// Picks the sentence shown in DoStart.
@@ -149,8 +149,8 @@ public class SentenceMissingStringIssueGame : MainGameScript {
 		// The chosen child must have a SentenceBoxes component, and each of its boxes a BoxString.
 		MissingStrings = TextSequence.CurrentChild.GetComponent<SentenceBoxes>();
 
-		foreach(var str in MissingStrings.MissingStrings) {
-			str.GetOrAddComponent<MouseEventSystem>().MouseEvent += ClickCadru;
+		foreach(var box in MissingStrings.MissingStrings) {
+			box.GetOrAddComponent<MouseEventSystem>().MouseEvent += ClickCadru;
 		}
 	}
 

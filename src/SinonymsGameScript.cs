@@ -173,9 +173,9 @@ public class SinonymsGameScript : MainGameScript {
     void ProductHasClicked(GameObject target, MouseEventType type) {
 
         if (type == MouseEventType.Clicked && canClick) {
-            int indexx = System.Array.IndexOf(Products, target);
-            Debug.Log(indexx);
-            if (lastTargetIndex == indexx) {
+            int productIndex = System.Array.IndexOf(Products, target);
+            Debug.Log(productIndex);
+            if (lastTargetIndex == productIndex) {
                 sManager.Play(clickFXClip);
                 Debug.Log("Entered");
                 target.GetComponent<SpriteRenderer>().DOFade(1, 0.2f);
@@ -188,7 +188,7 @@ public class SinonymsGameScript : MainGameScript {
                 index = 0;
                 good = false;
             } else {
-                lastTargetIndex = indexx;
+                lastTargetIndex = productIndex;
                 sManager.Play(clickFXClip);
                 index++;
 
@@ -196,11 +196,11 @@ public class SinonymsGameScript : MainGameScript {
 
                 if (index < 2) {
                     target.GetComponent<SpriteRenderer>().DOFade(.8f, .2f);
-                    firstIndex = (int)Products[indexx].GetComponentInChildren<ObjectSequence>().CurrentChildIndex;
-                    firsTargetIndex = indexx;
+                    firstIndex = (int)Products[productIndex].GetComponentInChildren<ObjectSequence>().CurrentChildIndex;
+                    firsTargetIndex = productIndex;
                 } else {
-                    secondIndex = (int)Products[indexx].GetComponentInChildren<ObjectSequence>().CurrentChildIndex;
-                    secondTargetIndex = indexx;
+                    secondIndex = (int)Products[productIndex].GetComponentInChildren<ObjectSequence>().CurrentChildIndex;
+                    secondTargetIndex = productIndex;
                     lastTargetIndex = -1;
 
 
@@ -210,7 +210,7 @@ public class SinonymsGameScript : MainGameScript {
                         canClick = false;
                         Debug.Log("Good!");
 
-                        Products[indexx].transform.GetChild(0).DOScale(0, 0.1f);
+                        Products[productIndex].transform.GetChild(0).DOScale(0, 0.1f);
                         Products[firsTargetIndex].transform.GetChild(0).DOScale(0, 0.1f);
 
                         // Clicks stay blocked until RessetHead re-enables them after the salad
@@ -218,11 +218,11 @@ public class SinonymsGameScript : MainGameScript {
                         Products[firsTargetIndex].transform.DOMove(Products[secondTargetIndex].transform.position, 0.5f).OnComplete(() => {
                             Instantiate(StarsFX, Products[firsTargetIndex].transform.position, Quaternion.identity);
                             sManager.Play(goodFXClip);
-                            GameObject saladd = Instantiate(Saladd, Products[firsTargetIndex].transform.position, Quaternion.identity);
+                            GameObject salad = Instantiate(Saladd, Products[firsTargetIndex].transform.position, Quaternion.identity);
                             Products[firsTargetIndex].transform.DOScale(0, 0);
                             Products[secondTargetIndex].transform.DOScale(0, 0);
-                            saladd.transform.DOMove(HipoHeadPosition.transform.position, 0.5f).OnComplete(() => {
-                                Destroy(saladd);
+                            salad.transform.DOMove(HipoHeadPosition.transform.position, 0.5f).OnComplete(() => {
+                                Destroy(salad);
                                 StartCoroutine(RessetHead());
                             });
                         });

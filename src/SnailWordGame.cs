@@ -223,9 +223,9 @@ public class SnailWordGame : MainGameScript
 
             // The spot's grandparent carries SentenceIndex; index 0 counts toward the upper
             // sentence, anything else toward the lower.
-            SentenceIndex sentenceIndex = Snail.transform.parent.parent.GetComponent<SentenceIndex>();
+            SentenceIndex snailSentence = Snail.transform.parent.parent.GetComponent<SentenceIndex>();
 
-            if (sentenceIndex.index == 0)
+            if (snailSentence.index == 0)
             {
                 upIndex++;
             }
@@ -251,13 +251,13 @@ public class SnailWordGame : MainGameScript
             // Only the clicked spot's own sentence is compared with its parent's maxIndex.
             MaxHiddenLettersIndex maxIndex = Snail.transform.parent.GetComponent<MaxHiddenLettersIndex>();
 
-            if (sentenceIndex.index == 0 && upIndex >= maxIndex.maxIndex)
+            if (snailSentence.index == 0 && upIndex >= maxIndex.maxIndex)
             {
                 // Slides a finished sentence off screen to x = -21 after a short delay.
                 Sentences[0].transform.DOMoveX(-21, 1f).SetDelay(.5f).SetEase(Ease.InOutBack);
             }
 
-            if (sentenceIndex.index != 0 && downIndex >= maxIndex.maxIndex)
+            if (snailSentence.index != 0 && downIndex >= maxIndex.maxIndex)
             {
                 Sentences[1].transform.DOMoveX(-21, 1f).SetDelay(.5f).SetEase(Ease.InOutBack);
             }

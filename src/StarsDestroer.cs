@@ -5,12 +5,12 @@ using DG.Tweening;
 /// Sways a star from side to side without end and removes it once it is above y = 6.5.
 /// </summary>
 public class StarsDestroer : MonoBehaviour {
-	private float x;
+	private float swingTime;
 	private float startX;
 
 	void Start () {
 		// Each star gets its own half-swing time of 0.3 to 0.9 seconds.
-		x = Random.Range(0.3f,0.9f);
+		swingTime = Random.Range(0.3f,0.9f);
 		startX = transform.position.x;
 		DoZigZagAnim();
 	}
@@ -27,12 +27,12 @@ public class StarsDestroer : MonoBehaviour {
 	private void DoZigZagAnim() {
 		// Both ends are fixed from the start position, so each swing spans x-0.5 to x+0.5 and the
 		// path does not drift.
-		var positionX = startX + 0.5f;
-		var positionX2 = startX - 0.5f;
+		var rightX = startX + 0.5f;
+		var leftX = startX - 0.5f;
 		// Each completed swing calls this method again, which keeps the motion going for as long
 		// as the star exists.
-		transform.DOMoveX(positionX, x).SetEase(Ease.Linear).OnComplete(() => {
-			transform.DOMoveX(positionX2,x).SetEase(Ease.Linear).OnComplete(DoZigZagAnim);
+		transform.DOMoveX(rightX, swingTime).SetEase(Ease.Linear).OnComplete(() => {
+			transform.DOMoveX(leftX,swingTime).SetEase(Ease.Linear).OnComplete(DoZigZagAnim);
 		});
 	}
 }

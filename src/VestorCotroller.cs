@@ -110,14 +110,14 @@ public class VestorCotroller : MonoBehaviour
         // A 0.3 radius around the feet. The character's own collider is skipped. Landed fires only
         // on the frame it goes from airborne to grounded.
         Collider2D[] groundColliders = Physics2D.OverlapCircleAll(feet.position, 0.3f, groundLayer);
-        bool preGr = grounded;
+        bool wasGrounded = grounded;
         grounded = false;
         foreach (Collider2D c in groundColliders)
         {
             if (c.gameObject != gameObject)
             {
                 grounded = true;
-                if (!preGr && Landed != null)
+                if (!wasGrounded && Landed != null)
                     Landed(c);
                 break;
             }

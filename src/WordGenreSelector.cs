@@ -46,7 +46,7 @@ public class WordGenreSelector : MainGameScript {
     /// Names of words already shown, so a word is not repeated within one game. Index wraps the
     /// name so List.Contains compares struct fields.
     /// </summary>
-    private List<Index> ThisName = new List<Index>();
+    private List<Index> UsedNames = new List<Index>();
 
     private void Start()
     {
@@ -84,9 +84,9 @@ public class WordGenreSelector : MainGameScript {
             WordChildIndex = WordChildRandom.getRandom(false);
             CurrentSequence.setCurrentChildIndex(WordChildIndex);
            TempName = new Index() { WordName = CurrentSequence.CurrentChild.name };             
-        } while (ThisName.Contains(TempName));
+        } while (UsedNames.Contains(TempName));
 
-        ThisName.Add(TempName);
+        UsedNames.Add(TempName);
         // The answer depends only on which group was drawn, not on the word itself.
         if (WordIndex == 1)
         {

@@ -20,7 +20,7 @@ public class WordSubStringGame : MainGameScript
     public ObjectSequence[] Words;
     private Randomizer WordRandom;
 
-    private Randomizer GetTwoRandomWords;
+    private Randomizer WordSlotRandom;
 
     private string[] LetterGroups = { "che", "chi", "ghe", "ghi" };
     private List<string> ThisWord = new List<string>();
@@ -34,7 +34,7 @@ public class WordSubStringGame : MainGameScript
 
     private int WordIndex;
     private int groupIndex;
-    private int wIndex;
+    private int slotIndex;
 
     private string WordStringName;
     private string NeededString;
@@ -68,7 +68,7 @@ public class WordSubStringGame : MainGameScript
 
         // Draws picture child indices; the range has to fit the children of each word sequence.
         WordRandom = new Randomizer(0, 44, true);
-        GetTwoRandomWords = new Randomizer(0, Words.Length - 1, true);
+        WordSlotRandom = new Randomizer(0, Words.Length - 1, true);
 
 
         foreach (ObjectSequence word in Words)
@@ -91,23 +91,23 @@ public class WordSubStringGame : MainGameScript
         ThisWord.Add(LetterGroups[groupIndex].ToLower());
 
 
-        // GetTwoRandomWords starts full each round and draws without repeats, so the two slots differ.
-        GetTwoRandomWords.randomRule.Reset();
+        // WordSlotRandom starts full each round and draws without repeats, so the two slots differ.
+        WordSlotRandom.randomRule.Reset();
         for (int i = 0; i < 2; i++)
         {
-            wIndex = GetTwoRandomWords.getRandom();
+            slotIndex = WordSlotRandom.getRandom();
             do
             {
                 WordIndex = WordRandom.getRandom(false);
-                Words[wIndex].setCurrentChildIndex(WordIndex);
-                WordStringName = Words[wIndex].CurrentChild.name.ToLower();
+                Words[slotIndex].setCurrentChildIndex(WordIndex);
+                WordStringName = Words[slotIndex].CurrentChild.name.ToLower();
                 NeededString = LetterGroups[groupIndex].ToLower();
             }
             while (!Exist(WordStringName, NeededString));
 
 
-            Words[wIndex].setCurrentChildIndex(WordIndex);
-            UsedIndexes.Add(wIndex);
+            Words[slotIndex].setCurrentChildIndex(WordIndex);
+            UsedIndexes.Add(slotIndex);
             LacatLetters.Add(NeededString);
         }
 
@@ -116,19 +116,19 @@ public class WordSubStringGame : MainGameScript
             if (!UsedIndexes.Contains(i))
             {
             
-                string sett;
-                string x;
+                string wordName;
+                string roundGroup;
                 do
                 {
                     WordIndex = WordRandom.getRandom(false);
                     Words[i].setCurrentChildIndex(WordIndex);
-                    sett = Words[i].CurrentChild.name.ToLower();
-                    x = LetterGroups[groupIndex].ToLower();
+                    wordName = Words[i].CurrentChild.name.ToLower();
+                    roundGroup = LetterGroups[groupIndex].ToLower();
                     // lastString keeps the last group found in the name. A name that holds none
                     // leaves it at the value from an earlier pass.
                     for (int j = 0; j < LetterGroups.Length; j++)
                     {
-                        if (sett.Contains(LetterGroups[j]))
+                        if (wordName.Contains(LetterGroups[j]))
                         {
                             lastString = LetterGroups[j].ToLower();
 
@@ -136,7 +136,7 @@ public class WordSubStringGame : MainGameScript
 
                     }
                 }
-                while (sett.Contains(x) || UsedStrings.Contains(lastString));
+                while (wordName.Contains(roundGroup) || UsedStrings.Contains(lastString));
                 UsedStrings.Add(lastString);
                 LacatLetters.Add(lastString);
             }

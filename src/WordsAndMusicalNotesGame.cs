@@ -205,7 +205,7 @@ public class WordsAndMusicalNotesGame : MainGameScript
             MultipliWordSelected = false;
 
             // The single-gap handler reuses the round 0 highlight, which tracks lastTarget.
-            WordTrasnform(target);
+            WordTransform(target);
 
             sManager.Play(clickFXClip);
 
@@ -226,7 +226,7 @@ public class WordsAndMusicalNotesGame : MainGameScript
 
             // The two-gap handler keeps its own last target, so two-gap and single-gap highlights
             // are tracked separately.
-            MultipliWordTransorm(target);
+            MultipliWordTransform(target);
 
             sManager.Play(clickFXClip);
 
@@ -247,8 +247,8 @@ public class WordsAndMusicalNotesGame : MainGameScript
         {
             // For a two-gap word the clicked gap itself carries the answer. Its current child
             // index must equal the index of the pressed button.
-            ObjectSequence temp = MyLetter.GetComponent<ObjectSequence>();
-            int rightMatch = (int)temp.CurrentChildIndex;
+            ObjectSequence gap = MyLetter.GetComponent<ObjectSequence>();
+            int rightMatch = (int)gap.CurrentChildIndex;
 
             if (btnIndex == rightMatch)
             {
@@ -263,7 +263,7 @@ public class WordsAndMusicalNotesGame : MainGameScript
                 // Hides the gap cover (child 0 of the gap's parent) and fades in the revealed
                 // letter.
                 MyLetter.transform.parent.GetChild(0).gameObject.SetActive(false);
-                temp.CurrentChild.GetComponent<SpriteRenderer>().DOFade(1, 0.2f);
+                gap.CurrentChild.GetComponent<SpriteRenderer>().DOFade(1, 0.2f);
                 Buttons[btnIndex].transform.DOScale(1f, 0.2f).SetEase(Ease.OutBack).SetDelay(0.3f);
                 MyLetter.GetComponent<BoxCollider2D>().enabled = false;
                 wordSelected = false;
@@ -293,8 +293,8 @@ public class WordsAndMusicalNotesGame : MainGameScript
         else
         {
             // A single-gap word keeps its answer in child 1, the same layout as in round 0.
-            ObjectSequence rightMatchTemp = MyLetter.transform.GetChild(1).GetComponent<ObjectSequence>();
-            int rightMatch = (int)rightMatchTemp.CurrentChildIndex;
+            ObjectSequence rightMatchSequence = MyLetter.transform.GetChild(1).GetComponent<ObjectSequence>();
+            int rightMatch = (int)rightMatchSequence.CurrentChildIndex;
 
             if (btnIndex == rightMatch)
             {
@@ -307,7 +307,7 @@ public class WordsAndMusicalNotesGame : MainGameScript
 
                 MyLetter.transform.GetChild(0).gameObject.SetActive(false);
 
-                rightMatchTemp.transform.DOScale(1f, 0.2f).SetEase(Ease.OutBounce);
+                rightMatchSequence.transform.DOScale(1f, 0.2f).SetEase(Ease.OutBounce);
                 // This disables the slot that was last picked in round 0, because round 2 clicks
                 // never update targetIndex.
                 MissingLetterSequence[targetIndex].GetComponent<BoxCollider2D>().enabled = false;
@@ -362,7 +362,7 @@ public class WordsAndMusicalNotesGame : MainGameScript
             targetIndex = Array.IndexOf(MissingLetterSequence, target);
             wordSelected = true;
 
-            WordTrasnform(target);
+            WordTransform(target);
             sManager.Play(clickFXClip);
 
             // A check runs only when both a word and a button are chosen, in either order. The
@@ -402,9 +402,9 @@ public class WordsAndMusicalNotesGame : MainGameScript
     /// </summary>
     void DoFirstLevelCheck()
     {
-        ObjectSequence rightMatchTemp = MissingLetterSequence[targetIndex].transform.GetChild(1).GetComponent<ObjectSequence>();
+        ObjectSequence rightMatchSequence = MissingLetterSequence[targetIndex].transform.GetChild(1).GetComponent<ObjectSequence>();
 
-        int rightMatch = (int)rightMatchTemp.CurrentChildIndex;
+        int rightMatch = (int)rightMatchSequence.CurrentChildIndex;
 
         if (btnIndex == rightMatch)
         {
@@ -412,10 +412,10 @@ public class WordsAndMusicalNotesGame : MainGameScript
             Debug.Log("Good!");
             sManager.Play(goodFXClip);
 
-            Instantiate(StarsFX, rightMatchTemp.transform.position, Quaternion.identity);
+            Instantiate(StarsFX, rightMatchSequence.transform.position, Quaternion.identity);
 
             MissingLetterSequence[targetIndex].transform.GetChild(0).gameObject.SetActive(false);
-            rightMatchTemp.transform.DOScale(1f, 0.2f).SetEase(Ease.OutBounce);
+            rightMatchSequence.transform.DOScale(1f, 0.2f).SetEase(Ease.OutBounce);
             MissingLetterSequence[targetIndex].GetComponent<BoxCollider2D>().enabled = false;
             Buttons[btnIndex].transform.DOScale(1f, 0.2f).SetEase(Ease.OutBack).SetDelay(0.3f);
             btnSelected = false;
@@ -481,7 +481,7 @@ public class WordsAndMusicalNotesGame : MainGameScript
         lastIndex = index;
     }
 
-    void WordTrasnform(GameObject target)
+    void WordTransform(GameObject target)
     {
         target.transform.DOScale(1.05f, 0.3f);
         // On the first click there is no previous target yet, so the clicked word stands in for
@@ -498,7 +498,7 @@ public class WordsAndMusicalNotesGame : MainGameScript
         lastTarget = target;
     }
 
-    void MultipliWordTransorm(GameObject target)
+    void MultipliWordTransform(GameObject target)
     {
         // Scales child 0 of the gap's parent rather than the gap itself, so the whole word grows
         // when either gap is picked.
